@@ -62,7 +62,7 @@ namespace Calvabex.GemRush {
 			}
 			if (portrait != null) {
 				portrait.sprite = GemCatalog.PlayerSprite(player.colorGem);
-				if (player.status == PlayerStatus.Active) {
+				if (player.status == Player.Status.Playing) {
 					portrait.color = portraitNormalColor;
 				} else {
 					portrait.color = portraitInactiveColor;
