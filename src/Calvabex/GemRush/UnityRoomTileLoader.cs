@@ -21,7 +21,7 @@ namespace Calvabex.GemRush {
                 RoomTile tile = RoomTiles.deck[i];
                 // Tiles with no ability are only logged and stay in the deck; "Void" is expected
                 // to have none.
-                if (tile.ability == null && tile.tunnel == TunnelBehavior.None && tile.name != "Void") {
+                if (tile.ability == null && tile.tunnel == Tunnel.None && tile.name != "Void") {
                     noAbility.Add(tile);
                 } else if (names.Contains(tile.name)) {
                     banned.Add(tile);

@@ -1,0 +1,7 @@
+namespace Calvabex.GemRush {
+	public enum ActionCost {
+		Action = 0,
+		Move,
+		Free,
+	}
+}
