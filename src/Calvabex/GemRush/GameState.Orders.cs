@@ -49,9 +49,7 @@ namespace Calvabex.GemRush {
             gemDiscard = new CardPile();
             gemFound.Clear();
             gemBurned.Clear();
-            foreach (KeyValuePair<Loc, IRoom> kvp in map.ToList()) {
-                map[kvp.Key] = null;
-            }
+            map.Clear();
             tilesFound.Clear();
             tileStack.Clear();
             ReshuffleRoomTilesIfNecessary();
