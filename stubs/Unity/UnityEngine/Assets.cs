@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine's asset and scene-component types (Unity engine): Sprite, AudioClip, Material,
 // Texture2D, Camera and Canvas are opaque references; TextAsset holds its text; CanvasGroup and AudioSource hold
-// their values; nothing is drawn or played. Also the inspector attributes the scripts carry.
+// their values; nothing is drawn or played. Also the inspector attributes the scripts carry (RequireComponent
+// makes AddComponent add the required component first, as in Unity).
 using System;
 
 namespace UnityEngine {
@@ -46,7 +47,8 @@ namespace UnityEngine {
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute {
-		public RequireComponent(Type requiredComponent) { }
+		public readonly Type m_Type0;
+		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
 	}
 
 	[AttributeUsage(AttributeTargets.Field)]

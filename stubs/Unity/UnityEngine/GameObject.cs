@@ -41,10 +41,19 @@ namespace UnityEngine {
 			else if (was && !value) StandInHost.Deactivated(this);
 		}
 
-		public T AddComponent<T>() where T : Component {
-			var c = (T)Attach((Component)Activator.CreateInstance(typeof(T), true));
+		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+		public Component AddComponent(Type componentType) {
+			foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+				if (GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
+			var c = Attach((Component)Activator.CreateInstance(componentType, true));
+			FillSerialized(c);
 			if (activeInHierarchy) StandInHost.Wake(c);
 			return c;
+		}
+
+		public Component GetComponent(Type type) {
+			foreach (var c in components) if (type.IsInstanceOfType(c) && !c.destroyed) return c;
+			return null;
 		}
 
 		public T GetComponent<T>() {

@@ -32,21 +32,6 @@ namespace UnityEngine {
 			return !f.IsStatic && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField)));
 		}
 
-		// A value Unity's serializer never leaves null: a nested serializable class, a string, a list or array.
-		static object EmptyOf(Type t, Type owner) {
-			if (t == typeof(string)) return "";
-			if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
-			if (t == owner || t.IsAbstract || t.IsInterface || t.IsValueType || typeof(Object).IsAssignableFrom(t)) return null;
-			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(t);
-			if (!t.IsDefined(typeof(SerializableAttribute), false)) return null;
-			return Create(t);
-		}
-
-		static object Create(Type t) {
-			return t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-				? Activator.CreateInstance(t, true) : RuntimeHelpers.GetUninitializedObject(t);
-		}
-
 		static void UnityFields(JsonTypeInfo info) {
 			if (info.Kind != JsonTypeInfoKind.Object || info.Type.IsPrimitive) return;
 			Type type = info.Type;
@@ -58,14 +43,14 @@ namespace UnityEngine {
 			foreach (var f in fields) {
 				FieldInfo field = f;
 				var p = info.CreateJsonPropertyInfo(field.FieldType, field.Name);
-				p.Get = o => field.GetValue(o) ?? EmptyOf(field.FieldType, type);
+				p.Get = o => field.GetValue(o) ?? Object.EmptyOf(field.FieldType, type);
 				p.Set = (o, v) => field.SetValue(o, v);
 				info.Properties.Add(p);
 			}
-			if (!type.IsValueType) info.CreateObject = () => Create(type);
+			if (!type.IsValueType) info.CreateObject = () => Object.Create(type);
 			info.OnDeserialized = o => {
 				foreach (var f in fields)
-					if (!f.FieldType.IsValueType && f.FieldType != typeof(string) && f.GetValue(o) == null) f.SetValue(o, EmptyOf(f.FieldType, type));
+					if (!f.FieldType.IsValueType && f.FieldType != typeof(string) && f.GetValue(o) == null) f.SetValue(o, Object.EmptyOf(f.FieldType, type));
 			};
 		}
 	}

@@ -43,7 +43,10 @@ namespace UnityEngine {
 			var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			GameObject clone = CloneTree(srcGo, map);
 			foreach (var pair in map) {
-				if (pair.Key is Component sc) CopyFields(sc, (Component)pair.Value, map, sc.GetType());
+				if (pair.Key is Component sc) {
+					CopyFields(sc, pair.Value, map, sc.GetType());
+					FillSerialized((Component)pair.Value);
+				}
 			}
 			clone.name = srcGo.name + "(Clone)";
 			clone.transform.SetParent(parent, worldPositionStays);
@@ -66,6 +69,29 @@ namespace UnityEngine {
 				cgo.transform.SetParent(go.transform, false);
 			}
 			return go;
+		}
+
+		// A value Unity's serializer never leaves null: a nested serializable class, a string, a list or array.
+		internal static object EmptyOf(Type t, Type owner) {
+			if (t == typeof(string)) return "";
+			if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(t);
+			if (t == owner || t.IsAbstract || t.IsInterface || t.IsValueType || typeof(Object).IsAssignableFrom(t)) return null;
+			if (!t.IsDefined(typeof(SerializableAttribute), false) || (t.Namespace ?? "").StartsWith("System")) return null;
+			return Create(t);
+		}
+
+		internal static object Create(Type t) {
+			return t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+				? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+		}
+
+		// As Unity's serializer does for a new component: serialized fields left null get an empty value.
+		internal static void FillSerialized(Component c) {
+			for (Type t = c.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if (!f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && f.GetValue(c) == null)
+						f.SetValue(c, EmptyOf(f.FieldType, t));
 		}
 
 		static readonly HashSet<Type> engineBases = new HashSet<Type> { typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour) };
