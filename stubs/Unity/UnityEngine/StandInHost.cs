@@ -72,9 +72,11 @@ namespace UnityEngine {
 			Firebase.Messaging.FirebaseMessaging.Clear();
 		}
 
-		/// <summary>Sends OnApplicationQuit to every live MonoBehaviour, as Unity does when the player quits.</summary>
+		/// <summary>What Unity does when the player quits: OnApplicationQuit to every live MonoBehaviour, then
+		/// PlayerPrefs are written.</summary>
 		public static void Quit() {
 			foreach (var mb in ActiveBehaviours()) Send(mb, "OnApplicationQuit");
+			PlayerPrefs.Save();
 		}
 
 		internal static void Register(GameObject go) { objects.Add(go); }
