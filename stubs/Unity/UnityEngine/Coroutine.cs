@@ -29,6 +29,7 @@ namespace UnityEngine {
 		readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		object waitFor;
 		float resumeAt;
+		int steppedFrame;
 		internal bool done;
 
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine) {
@@ -39,6 +40,7 @@ namespace UnityEngine {
 		internal bool Holds(IEnumerator routine) { return stack.Contains(routine); }
 
 		internal bool Ready() {
+			if (Time.frameCount == steppedFrame) return false;
 			switch (waitFor) {
 				case WaitForSeconds _: return Time.time >= resumeAt;
 				case WaitForSecondsRealtime _: return Time.realtimeSinceStartup >= resumeAt;
@@ -51,6 +53,7 @@ namespace UnityEngine {
 		// Runs the innermost routine to its next yield; a yielded IEnumerator runs nested at once.
 		internal void Step() {
 			waitFor = null;
+			steppedFrame = Time.frameCount;
 			while (!done && stack.Count > 0) {
 				IEnumerator top = stack.Peek();
 				bool more;

@@ -48,12 +48,13 @@ namespace UnityEngine {
 		}
 
 		/// <summary>Runs frames until done() or until maxSeconds of game time have passed; while a WWW request
-		/// is out, each frame also waits its deltaTime in real time so the request can finish.</summary>
+		/// is out, each frame also waits its deltaTime in real time so the request can finish (else 1 ms, so that
+		/// work on other threads can go on).</summary>
 		public static bool RunUntil(Func<bool> done, float maxSeconds = 10f) {
 			float end = Time.unscaledTime + maxSeconds;
 			while (!done() && Time.unscaledTime < end) {
 				Frame();
-				if (pendingRequests > 0) Thread.Sleep(20); else Thread.Sleep(0);
+				Thread.Sleep(pendingRequests > 0 ? 20 : 1);
 			}
 			return done();
 		}
