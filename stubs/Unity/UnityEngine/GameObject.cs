@@ -7,7 +7,6 @@ namespace UnityEngine {
 	public sealed class GameObject : Object {
 		internal readonly List<Component> components = new List<Component>();
 		internal bool activeFlag = true;
-		internal bool isPrefab;
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, typeof(RectTransform), true) { }
@@ -27,7 +26,7 @@ namespace UnityEngine {
 		public bool activeSelf { get { return activeFlag; } }
 		public bool activeInHierarchy {
 			get {
-				if (!activeFlag || isPrefab) return false;
+				if (!activeFlag) return false;
 				Transform p = transform.parent;
 				return p == null || p.gameObject.activeInHierarchy;
 			}
