@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.JsonUtility (Unity engine), handing the work to System.Text.Json under Unity's
-// rules: public and [SerializeField] fields only (no properties, [NonSerialized] skipped), enums as numbers,
+// rules: public and [SerializeField] fields of types Unity serializes (no properties, [NonSerialized] and
+// dictionaries skipped), enums as numbers,
 // objects made without calling a constructor when there is no parameterless one, and no null for a nested
 // serializable object, string or list: ToJson writes a default one, FromJson leaves an empty one.
 using System;
@@ -29,7 +30,7 @@ namespace UnityEngine {
 		}
 
 		static bool Serialized(FieldInfo f) {
-			return !f.IsStatic && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField)));
+			return !f.IsStatic && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && Object.UnitySerializable(f.FieldType);
 		}
 
 		static void UnityFields(JsonTypeInfo info) {

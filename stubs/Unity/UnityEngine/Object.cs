@@ -86,11 +86,20 @@ namespace UnityEngine {
 				? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
 		}
 
+		// Whether Unity's serializer keeps a field of this type (it leaves out dictionaries, delegates, interfaces
+		// and classes not marked [Serializable]).
+		internal static bool UnitySerializable(Type t) {
+			if (t.IsArray) return UnitySerializable(t.GetElementType());
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return UnitySerializable(t.GetGenericArguments()[0]);
+			if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || t.Assembly == typeof(Object).Assembly) return true;
+			return t.IsDefined(typeof(SerializableAttribute), false) && !(t.Namespace ?? "").StartsWith("System") && !t.IsInterface;
+		}
+
 		// As Unity's serializer does for a new component: serialized fields left null get an empty value.
 		internal static void FillSerialized(Component c) {
 			for (Type t = c.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
 				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					if (!f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && f.GetValue(c) == null)
+					if (!f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && UnitySerializable(f.FieldType) && f.GetValue(c) == null)
 						f.SetValue(c, EmptyOf(f.FieldType, t));
 		}
 
@@ -104,7 +113,7 @@ namespace UnityEngine {
 				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
 					if (f.IsInitOnly && !own) continue;
 					if (t == typeof(Transform) && (f.Name == "parentT" || f.Name == "children")) continue;
-					if (!own && !(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsNotSerialized) continue;
+					if (!own && (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || !UnitySerializable(f.FieldType)) || f.IsNotSerialized) continue;
 					f.SetValue(dst, CopyValue(f.GetValue(src), map));
 				}
 			}
