@@ -28,13 +28,6 @@ namespace Calvabex.GemRush {
 			}
 		}
 
-		/// <summary>
-		/// Empties the map in place, raising OnRoomAdded with null for every room.
-		/// </summary>
-		public void Clear() {
-			foreach (Loc loc in new List<Loc>(rooms.Keys)) this[loc] = null;
-		}
-
 		public IEnumerator<KeyValuePair<Loc, IRoom>> GetEnumerator() => rooms.GetEnumerator();
 		IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 
