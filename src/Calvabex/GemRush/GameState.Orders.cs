@@ -49,7 +49,9 @@ namespace Calvabex.GemRush {
             gemDiscard = new CardPile();
             gemFound.Clear();
             gemBurned.Clear();
-            map.Clear();
+            foreach (KeyValuePair<Loc, IRoom> kvp in map.ToList()) {
+                map[kvp.Key] = null;
+            }
             tilesFound.Clear();
             tileStack.Clear();
             ReshuffleRoomTilesIfNecessary();
