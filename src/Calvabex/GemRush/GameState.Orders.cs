@@ -29,12 +29,8 @@ namespace Calvabex.GemRush {
             // SetPlayerSkill order says otherwise (Unassigned there means a random skill).
             Skill startSkill = (SkillMode == GameSetupFlags.SkillModeNormal || SkillMode == GameSetupFlags.SkillModeSame) ? Skill.Unassigned : Skill.None;
             players = new List<Player>();
-            for (int i = 0; i < colors.Length; i++) {
-                var player = new Player((Gem)colors[i], i);
-                player.skill = startSkill;
-                player.OnPlayerMoved += moved => OnRealMove?.Invoke(moved, moved.Loc);
-                player.OnPointsEarned += (earner, amount) => OnPointsEarned?.Invoke(earner, amount);
-                players.Add(player);
+            foreach (int color in colors) {
+                AddPlayer((Gem)color).skill = startSkill;
             }
             currentPlayerNum = 0;
             turnNum = -1;

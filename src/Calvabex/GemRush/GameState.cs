@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 
 namespace Calvabex.GemRush {
 
@@ -56,7 +57,7 @@ namespace Calvabex.GemRush {
         public IRand overrideRng;
 
         // Board and piles
-        public readonly Map map = new Map();
+        public Map map { get; private set; } = new Map();
         public Loc startingLocation = Loc.Zero;
         public CardPile gemDraw = new CardPile();
         public CardPile gemDiscard = new CardPile();
@@ -83,7 +84,7 @@ namespace Calvabex.GemRush {
         private int playersDealt;
         private int finishingStep;
         // Rooms whose free or move-cost ability was used this turn: each works once a turn.
-        private readonly HashSet<Loc> roomsUsedThisTurn = new HashSet<Loc>();
+        private HashSet<Loc> roomsUsedThisTurn = new HashSet<Loc>();
         private int orderDepth;
 
         // Achievement tracking
@@ -493,6 +494,68 @@ namespace Calvabex.GemRush {
         }
 
         #endregion
+
+        /// <summary>
+        /// A non-authoritative copy with no subscribers, for a bot to try orders on. Cards, tiles
+        /// and subsequences are shared (nothing changes them); piles, players and rooms are copied.
+        /// </summary>
+        public GameState Copy() {
+            GameState copy = (GameState)MemberwiseClone();
+            foreach (FieldInfo field in typeof(GameState).GetFields(BindingFlags.Instance | BindingFlags.NonPublic)) {
+                if (typeof(Delegate).IsAssignableFrom(field.FieldType)) field.SetValue(copy, null);
+            }
+            copy.authoritative = false;
+            copy.orderDepth = 0;
+            copy.rand = new SysIRand(new System.Random());
+            copy.players = new List<Player>();
+            foreach (Player player in players) {
+                Player seat = copy.AddPlayer(player.colorGem);
+                seat.prestidigitationLimit = player.prestidigitationLimit;
+                seat.hand.AddRange(player.hand);
+                seat.skill = player.skill;
+                seat.score = player.score;
+                seat.turnsTaken = player.turnsTaken;
+                seat.turnsScoring2plus = player.turnsScoring2plus;
+                seat.turnsScoring4plus = player.turnsScoring4plus;
+                seat.combinedDoorCost = new GemGroup(player.combinedDoorCost);
+                seat.recentDoorScores = (int[])player.recentDoorScores.Clone();
+                seat.skillExhausted = player.skillExhausted;
+                seat.patience = player.patience;
+                seat.cardsAtTurnStart = player.cardsAtTurnStart;
+                seat.Loc = player.Loc;
+                seat.status = player.status;
+            }
+            copy.map = new Map();
+            foreach (KeyValuePair<Loc, IRoom> kvp in map) {
+                copy.map[kvp.Key] = new Room((Room)kvp.Value) { distFromPlayer = kvp.Value.distFromPlayer, cameFrom = kvp.Value.cameFrom };
+            }
+            copy.gemDraw = new CardPile();
+            copy.gemDraw.AddRange(gemDraw);
+            copy.gemDiscard = new CardPile();
+            copy.gemDiscard.AddRange(gemDiscard);
+            copy.gemFound = new CardPile();
+            copy.gemFound.AddRange(gemFound);
+            copy.gemBurned = new CardPile();
+            copy.gemBurned.AddRange(gemBurned);
+            copy.tileStack = new List<RoomTile>(tileStack);
+            copy.tilesFound = new List<RoomTile>(tilesFound);
+            copy.skillDeck = new List<Skill>(skillDeck);
+            copy.consideredCardIDs = new List<int>(consideredCardIDs);
+            copy.roomsUsedThisTurn = new HashSet<Loc>(roomsUsedThisTurn);
+            copy.roomsEnteredThisTurn = new HashSet<IRoom>(roomsEnteredThisTurn);
+            return copy;
+        }
+
+        /// <summary>
+        /// Seats a player whose moves and points reach this state's events.
+        /// </summary>
+        Player AddPlayer(Gem color) {
+            var player = new Player(color, players.Count);
+            player.OnPlayerMoved += moved => OnRealMove?.Invoke(moved, moved.Loc);
+            player.OnPointsEarned += (earner, amount) => OnPointsEarned?.Invoke(earner, amount);
+            players.Add(player);
+            return player;
+        }
 
         #region Reports and helpers used by Subsequence
 
