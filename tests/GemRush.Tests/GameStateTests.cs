@@ -147,7 +147,7 @@ namespace GemRush.Tests {
                 (new Order(OrderType.ConsiderCards, handCard), OrderLegality.WrongMode),
                 (new Order(OrderType.ChooseRotation), OrderLegality.TooFewChoices),
                 (Order.SetPlayerSkill(0, Skill.Divination), OrderLegality.WrongPhase),
-                (new Order(OrderType.AdvanceTutorial), OrderLegality.UnrecognizedOrder),
+                (new Order((OrderType)99), OrderLegality.UnrecognizedOrder),
             };
             if (gs.TentativeRoom.GetDoor(noDoor) == null) refused.Add((Order.BuildInDir(noDoor), OrderLegality.NoDoor));
             string before = Snapshot(gs);

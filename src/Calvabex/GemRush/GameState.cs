@@ -175,8 +175,12 @@ namespace Calvabex.GemRush {
         }
 
         OrderLegality Process(Order order, bool onlyCheck) {
-            if (order == null || !Enum.IsDefined(typeof(OrderType), order.type) || order.type == OrderType.AdvanceTutorial) {
+            if (order == null || !Enum.IsDefined(typeof(OrderType), order.type)) {
                 return OrderLegality.UnrecognizedOrder;
+            }
+            // The tutorial's Continue: always allowed (GameView checks it), never applied here.
+            if (order.type == OrderType.AdvanceTutorial) {
+                return onlyCheck ? OrderLegality.Legal : OrderLegality.UnrecognizedOrder;
             }
             if (order.args == null) order = new Order(order.type);
             int[] args = order.args;
