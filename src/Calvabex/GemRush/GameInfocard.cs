@@ -83,7 +83,7 @@ namespace Calvabex.GemRush {
         }
         // The lobby status is shown only before the game starts.
         switch (game.status) {
-          case NetGame.Status.Private:
+          case NetGame.Status.New:
             status.text = "Private";
             break;
           case NetGame.Status.Open:

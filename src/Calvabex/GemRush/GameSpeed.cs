@@ -11,6 +11,11 @@ namespace Calvabex.GemRush
     - 1 Minute
     - 20 Seconds
     */
+    /// <summary>
+    /// Declared from the shortest turn to the longest, the order GameSpeeds.Closest walks.
+    /// </summary>
+    public enum GameSpeed { Sec20, Min1, Min3, Hr12, Hr24 }
+
     public static class GameSpeeds
     {
         /// <summary>

@@ -469,13 +469,13 @@ namespace Calvabex.GemRush
                         slots[slotNum].Set(Slot.SlotStatus.Empty, Gem.Warpstone);
                     }
                 }
-                turnTime.text = game.turnTime.ShortTime() + " per turn";
-                bankTime.text = game.gameTime.ShortTime() + " time bank";
+                turnTime.text = Clock.ShortTime(game.turnTime) + " per turn";
+                bankTime.text = Clock.ShortTime(game.gameTime) + " time bank";
                 lobbyCode.text = game.lobbyCode ?? "-----";
                 if (lobbyOwner)
                 {
                     // set to the game's speed
-                    var recordedSpeed = game.turnTime.Closest();
+                    var recordedSpeed = GameSpeeds.Closest(game.turnTime);
                     // set but don't trigger BN callback
                     if (recordedSpeed != lastSpeed)
                     {
