@@ -14,7 +14,6 @@ namespace UnityEngine {
 		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
 		public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
 		public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
 	}
 
 	public class Behaviour : Component {

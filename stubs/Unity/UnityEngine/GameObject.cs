@@ -74,17 +74,17 @@ namespace UnityEngine {
 			return default(T);
 		}
 
-		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) {
+		// Active objects only, as Unity's GetComponentsInChildren<T>() does.
+		public T[] GetComponentsInChildren<T>() {
 			var list = new List<T>();
-			Collect(this, list, includeInactive);
+			Collect(this, list);
 			return list.ToArray();
 		}
 
-		static void Collect<T>(GameObject go, List<T> list, bool includeInactive) {
-			if (!includeInactive && !go.activeInHierarchy) return;
+		static void Collect<T>(GameObject go, List<T> list) {
+			if (!go.activeInHierarchy) return;
 			list.AddRange(go.GetComponents<T>());
-			foreach (Transform child in go.transform) Collect(child.gameObject, list, includeInactive);
+			foreach (Transform child in go.transform) Collect(child.gameObject, list);
 		}
 	}
 }

@@ -5,13 +5,11 @@ namespace UnityEngine {
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
 		public static float unscaledTime { get; private set; }
-		public static float unscaledDeltaTime { get; private set; }
 		public static float realtimeSinceStartup { get { return unscaledTime; } }
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; private set; }
 
 		internal static void Advance(float dt) {
-			unscaledDeltaTime = dt;
 			unscaledTime += dt;
 			deltaTime = dt * timeScale;
 			time += deltaTime;
@@ -19,7 +17,7 @@ namespace UnityEngine {
 		}
 
 		internal static void ResetClock() {
-			time = deltaTime = unscaledTime = unscaledDeltaTime = 0f;
+			time = deltaTime = unscaledTime = 0f;
 			timeScale = 1f;
 			frameCount = 0;
 		}

@@ -14,7 +14,6 @@ namespace UnityEngine {
 
 		public Transform parent { get { return parentT; } }
 		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int index) { return children[index]; }
 
 		public void SetParent(Transform p) { SetParent(p, true); }
 		public void SetParent(Transform p, bool worldPositionStays) {
@@ -44,7 +43,6 @@ namespace UnityEngine {
 			get { return parentT == null ? localScale : Vector3.Scale(parentT.lossyScale, localScale); }
 		}
 
-		public int GetSiblingIndex() { return parentT == null ? 0 : parentT.children.IndexOf(this); }
 		public void SetSiblingIndex(int index) {
 			if (parentT == null) return;
 			parentT.children.Remove(this);
