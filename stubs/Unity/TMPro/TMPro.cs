@@ -1,5 +1,6 @@
 // Stand-in for TMPro (TextMesh Pro): text components hold their text; the input field holds what is typed and
-// is focused while the EventSystem has it selected; the dropdown holds its value and options. Layout gives a
+// is focused while the EventSystem has it selected; the dropdown holds its value and options and raises
+// onValueChanged when the value changes. Layout gives a
 // rough size (10 x 20 units a character); there is no pointer, so no link is ever hit.
 using System;
 using System.Collections.Generic;
@@ -58,7 +59,19 @@ namespace TMPro {
 			public string text { get; set; }
 		}
 
+		[Serializable] public class DropdownEvent : UnityEngine.Events.UnityEvent<int> { }
+
 		public List<OptionData> options { get; set; } = new List<OptionData>();
-		public int value { get; set; }
+		public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
+		int current;
+
+		public int value {
+			get { return current; }
+			set {
+				if (current == value) return;
+				current = value;
+				onValueChanged.Invoke(value);
+			}
+		}
 	}
 }

@@ -38,6 +38,8 @@ namespace UnityEngine {
 
 	public sealed class AudioSource : Behaviour {
 		public float volume { get; set; } = 1f;
+		public AudioClip clip { get; set; }
+		public void Play() { }
 		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 	}
 
