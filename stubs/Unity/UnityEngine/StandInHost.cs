@@ -22,8 +22,8 @@ namespace UnityEngine {
 		/// <summary>Sets the value Input.GetAxis reports until it is set again.</summary>
 		public static void SetAxis(string axisName, float value) { axes[axisName] = value; }
 
-		/// <summary>Runs one frame: Start of new components, Update, coroutines, LateUpdate, then deferred
-		/// destroys; Time advances by deltaTime first.</summary>
+		/// <summary>Runs one frame: Time advances by deltaTime, then Start of new components, Update, coroutines,
+		/// tweens, the push token for new subscribers, LateUpdate, and last the deferred destroys.</summary>
 		public static void Frame(float deltaTime = 0.02f) {
 			Time.Advance(deltaTime);
 			var behaviours = ActiveBehaviours();
@@ -59,7 +59,8 @@ namespace UnityEngine {
 			return done();
 		}
 
-		/// <summary>Destroys every object (OnDestroy runs) and resets time, input and coroutines.</summary>
+		/// <summary>Destroys every object (OnDestroy runs); resets time, input, coroutines, tweens and push
+		/// subscriptions; PlayerPrefs are read from their file again at their next use, as in a new run.</summary>
 		public static void Reset() {
 			foreach (var go in objects.ToArray()) if (go.transform.parent == null) DestroyNow(go);
 			objects.Clear();
