@@ -8,11 +8,12 @@ using Xunit;
 namespace GemRush.Tests {
     [Collection("Engine")]
     public class AchievementTests {
+        const string PointsKey = "Achievements.Default.points";
         static string Definitions => File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "Achievements.txt"));
 
         public AchievementTests() {
             StandInHost.Reset();
-            PlayerPrefs.DeleteAll();
+            PlayerPrefs.DeleteKey(PointsKey);
         }
 
         // The scene's set-up: a loader component with the shipped definitions and the PlayerPrefs loader.
@@ -55,9 +56,12 @@ namespace GemRush.Tests {
         [Fact]
         public void ProgressSavedToPlayerPrefsLoadsBackKeepingTheHigher() {
             NewSceneManager().NoteProgress("points", 40);
+            // Quitting saves PlayerPrefs; after the reset they are read again as in a new run.
+            StandInHost.Quit();
+            StandInHost.Reset();
             var achMgr = NewSceneManager();
             Assert.Equal(40, achMgr["points"].Progress);
-            PlayerPrefs.SetInt("Achievements.Default.points", 25);
+            PlayerPrefs.SetInt(PointsKey, 25);
             achMgr.LoadProfile(achMgr.Profile);
             Assert.Equal(40, achMgr["points"].Progress);
             achMgr.LoadProfile(new AchProfile("Q5", 5));
