@@ -37,8 +37,7 @@ namespace GemRush.Tests {
 
         // GameView.TryOrder's tutorial branch: null when the order went through, else the message shown.
         string TryOrder(Order order) {
-            // GameState refuses AdvanceTutorial in CanDoOrder too (requests-tutorial.md), so it is let by here.
-            if (order.type != OrderType.AdvanceTutorial && gs.CanDoOrder(order) != OrderLegality.Legal) return "illegal";
+            if (gs.CanDoOrder(order) != OrderLegality.Legal) return "illegal";
             if (!tutorial.OrderAllowed(order)) {
                 return tutorial.ExpectedOrderType() == OrderType.AdvanceTutorial ? "Click \"Continue\" to proceed" : "Follow the tutorial instructions";
             }
