@@ -5,12 +5,8 @@ using Calvabex.GemRushServer.Transmission;
 
 namespace Calvabex.GemRush
 {
-      public class LoginControl : MonoBehaviour
+      public class LoginControl : AccountWidget
       {
-            public LoginArea loginArea;
-            public NetworkManager netMgr { get { return loginArea.netMgr; } }
-            public ErrorMessage errorMessage;
-
             public TMP_InputField usernameInput, passwordInput;
             public Toggle rememberMe;
 
@@ -123,20 +119,6 @@ namespace Calvabex.GemRush
             {
                   loginArea.UpdateInfo();
                   loginArea.Show();
-            }
-
-            void OnRequestFailed(Response response)
-            {
-                  // A null response means no reply was received, so a generic message replaces the
-                  // server's text.
-                  if (response == null)
-                  {
-                        errorMessage.ShowMessage("Problem communicating with server");
-                  }
-                  else
-                  {
-                        errorMessage.ShowMessage(response.message);
-                  }
             }
       }
 }

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 namespace Calvabex.GemRush {
 
-public class PawnView : ScaleHide {
+public class PawnView : HideScale {
 	public Image mainImage;
 	public Image dotImage;
 	public Image specialFrame;
