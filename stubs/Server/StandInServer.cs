@@ -23,7 +23,7 @@ namespace Calvabex.GemRushServer {
 		HttpListener listener;
 		Thread thread;
 		readonly object gate = new object();
-		readonly Random random = new Random();
+		readonly System.Random random = new System.Random();
 		long nextID = 1;
 
 		public string Url { get; private set; }
