@@ -7,6 +7,7 @@ using System.IO;
 using System.Net;
 using System.Text;
 using System.Threading;
+using Calvabex.GemRush;
 using Calvabex.GemRushServer.Transmission;
 using UnityEngine;
 
@@ -32,6 +33,8 @@ namespace Calvabex.GemRushServer {
 		/// Listens on url (scheme, host and port, e.g. http://127.0.0.1:5080) until Stop.
 		/// </summary>
 		public void Start(string url) {
+			// The room tiles the rules deal, as the game's UnityRoomTileLoader reads them.
+			if (RoomTiles.deck.Count == 0) RoomTiles.LoadFromString(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "RoomTiles.csv")));
 			Url = url.EndsWith("/") ? url : url + "/";
 			listener = new HttpListener();
 			listener.Prefixes.Add(Url);
@@ -88,6 +91,7 @@ namespace Calvabex.GemRushServer {
 				return Fail(r.Message, r.code);
 			}
 			catch (Exception e) {
+				Console.Error.WriteLine(e);
 				return Fail("Bad request: " + e.Message);
 			}
 		}
