@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Calvabex.GemRush.AI
+{
+	/// <summary>
+	/// A ShortBot that looks into the draws: with predictDraws, a room's ability keeps its sampled
+	/// draws in the plan and is also rated by the doors the hand could pay for after the best way to
+	/// fill each one; with ratePredictedDraws the cards it would keep count by their gems instead of
+	/// as average cards.
+	/// </summary>
+	public class DrawBot<TPlan> : ShortBot<TPlan> where TPlan : PlanWithDraws, new()
+	{
+		const int maxPickSets = 30;
+
+		public bool predictDraws = true;
+		public bool ratePredictedDraws = true;
+
+		public DrawBot(IRand rand, int drawTrials) : base(rand, drawTrials)
+		{
+		}
+
+		protected override void RateDraws(TPlan plan, Subsequence ability)
+		{
+			if (!predictDraws)
+			{
+				base.RateDraws(plan, ability);
+				return;
+			}
+			List<Door> doors = OpenDoors();
+			float pointsNow = BestDoorPoints(me.hand, doors);
+			float points = 0;
+			float cards = 0;
+			for (int i = 0; i < drawTrials; i++)
+			{
+				SampleDraw sample = SampleDrawFor(ability);
+				plan.sampleDraws.Add(sample);
+				float bestValue = float.MinValue;
+				float bestPoints = 0;
+				float bestCards = 0;
+				foreach (IEnumerable<Card> picks in sample.PossiblePickSets().Take(maxPickSets))
+				{
+					List<Card> kept = sample.autoCards.Concat(picks).ToList();
+					float keptCards = ratePredictedDraws ? kept.Sum(card => CardWeight(card)) : kept.Count;
+					float keptPoints = Math.Max(0, BestDoorPoints(me.hand.Concat(kept), doors) - pointsNow);
+					float value = pointValue * keptPoints + CardValue * keptCards;
+					if (value > bestValue)
+					{
+						bestValue = value;
+						bestPoints = keptPoints;
+						bestCards = keptCards;
+					}
+				}
+				points += bestPoints;
+				cards += bestCards;
+			}
+			plan.pointsDelta += points / drawTrials;
+			plan.cardsDelta += cards / drawTrials;
+		}
+
+		/// <summary>
+		/// The doors into open space of the rooms within this turn's reach.
+		/// </summary>
+		List<Door> OpenDoors()
+		{
+			var doors = new List<Door>();
+			foreach (KeyValuePair<Loc, IRoom> kvp in sim.map)
+			{
+				IRoom room = kvp.Value;
+				if (room.distFromPlayer < 0 || room.distFromPlayer >= sim.movesRemaining) continue;
+				foreach (Direction dir in EnumUtil.GetValues<Direction>())
+				{
+					Loc? site = room.GetDoor(dir) == null ? null : sim.map.GoFrom(kvp.Key, dir);
+					if (site != null && sim.map[site.Value] == null) doors.Add(room.GetDoor(dir));
+				}
+			}
+			return doors;
+		}
+
+		float BestDoorPoints(IEnumerable<Card> cards, List<Door> doors)
+		{
+			GemGroup gems = new GemGroup(cards, sim, me);
+			int best = 0;
+			foreach (Door door in doors)
+			{
+				if (door.points > best && gems.MissingGemsWhenPayingFor(door.cost, me) == 0) best = door.points;
+			}
+			return best;
+		}
+	}
+}
