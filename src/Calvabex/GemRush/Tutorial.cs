@@ -10,7 +10,7 @@ namespace Calvabex.GemRush {
     /// Leads the player through GameState.StartTutorialGame one order at a time; GameView lets
     /// through only the order of the current step. AdvanceTutorial steps are read and continued.
     /// </summary>
-    public partial class Tutorial : MonoBehaviour {
+    public class Tutorial : MonoBehaviour {
 
         /// <summary>
         /// One step a line: the order expected (its OrderType and args), '|', the instruction.
@@ -67,6 +67,13 @@ namespace Calvabex.GemRush {
 
         public OrderType ExpectedOrderType() {
             return requiredOrders[currentStep].type;
+        }
+
+        /// <summary>
+        /// The Continue button of a reading step.
+        /// </summary>
+        public void Continue() {
+            GameView.one.TryOrder(new Order(OrderType.AdvanceTutorial));
         }
 
         void ShowStep() {
