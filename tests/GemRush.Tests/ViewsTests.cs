@@ -1,15 +1,20 @@
+using System;
+using System.IO;
 using System.Linq;
+using System.Reflection;
+using Calvabex;
+using Calvabex.GemRush;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-// The game and menu views: the Spread row under the Scrying Pool.
+// The game and menu views: the Spread row and the Scrying Pool, the password-reset form.
 [Collection("Engine")]
 public class ViewsTests {
-	static Spread NewSpread(params string[] labels) {
-		StandInHost.Reset();
+	static Spread NewSpread(Transform parent = null) {
 		var spread = new GameObject("Spread").AddComponent<Spread>();
+		spread.transform.SetParent(parent);
 		spread.GetComponent<RectTransform>().sizeDelta = new Vector2(400, 100);
 		var template = new GameObject("Frame");
 		template.SetActive(false);
@@ -19,6 +24,12 @@ public class ViewsTests {
 		frame.moveDuration = 0.2f;
 		spread.frameTemplate = template.GetComponent<RectTransform>();
 		spread.maxOffset = new Vector2(100, 0);
+		return spread;
+	}
+
+	static Spread NewSpread(params string[] labels) {
+		StandInHost.Reset();
+		var spread = NewSpread();
 		spread.AddRange(labels.Select(label => {
 			var text = new GameObject(label).AddComponent<TextMeshProUGUI>();
 			text.text = label;
@@ -28,24 +39,79 @@ public class ViewsTests {
 		return spread;
 	}
 
-	static string Order(Spread spread) {
+	static string Labels(Spread spread) {
 		return string.Concat(spread.Contents<TextMeshProUGUI>().Select(t => t.text));
+	}
+
+	// Drags the frame of the spread's first content by dx along the row.
+	static SpreadFrame DragFirst(Spread spread, float dx) {
+		var frame = spread[0].GetComponentInParent<SpreadFrame>();
+		var drag = new PointerEventData(null) { button = PointerEventData.InputButton.Left, position = frame.transform.position };
+		frame.OnBeginDrag(drag);
+		drag.position += new Vector2(dx, 0);
+		frame.OnDrag(drag);
+		frame.OnEndDrag(drag);
+		return frame;
 	}
 
 	[Fact]
 	public void DraggingATileAlongTheRowReordersTheSpread() {
 		var spread = NewSpread("A", "B", "C");
-		var frame = spread[0].GetComponentInParent<SpreadFrame>();
-		var drag = new PointerEventData(null) { button = PointerEventData.InputButton.Left, position = frame.transform.position };
-		frame.OnBeginDrag(drag);
 		// Past B's slot, short of C's: A goes between them.
-		drag.position += new Vector2(120, 0);
-		frame.OnDrag(drag);
-		Assert.Equal("BAC", Order(spread));
-		frame.OnEndDrag(drag);
+		var frame = DragFirst(spread, 120);
+		Assert.Equal("BAC", Labels(spread));
 		StandInHost.RunUntil(() => false, 0.5f);
 		// Dropped, A glides to the slot after B's.
 		float fromB = frame.transform.position.x - spread[0].transform.parent.position.x;
 		Assert.Equal(100f, fromB, 3);
+	}
+
+	[Fact]
+	public void TheScryingPoolSendsTheDraggedOrderOfItsTiles() {
+		StandInHost.Reset();
+		RoomTiles.LoadFromString(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "RoomTiles.csv")));
+		var gs = new GameState { rand = new SysIRand(new System.Random(4)) };
+		gs.DoOrder(Order.NewGame(GameMode.Rush, new[] { Gem.RawHope, Gem.Permafrost }));
+		gs.authoritative = true;
+		gs.AutoAdvance();
+		gs.StartSubseq(RoomTiles.deck.First(t => t.name == "Scrying Pool").ability, false);
+		gs.AutoAdvance();
+		var found = gs.tilesFound.Select(t => t.id).ToList();
+		Assert.Equal(5, found.Count);
+
+		// The game view as the scene holds it, showing the current player's seat.
+		var viewObject = new GameObject("GameView");
+		viewObject.SetActive(false);
+		var gv = viewObject.AddComponent<GameView>();
+		gv.gameState = gs;
+		gv.networkManager = viewObject.AddComponent<NetworkManager>();
+		typeof(GameView).GetField("_currentViewpoint", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(gv, gs.currentPlayerNum);
+
+		var panelObject = new GameObject("ScryingPool");
+		panelObject.SetActive(false);
+		var panel = panelObject.AddComponent<ScryingPoolPanel>();
+		panel.confirmButton = new GameObject("Confirm").AddComponent<HideActive>();
+		panel.spread = NewSpread(panelObject.transform);
+		var roomObject = new GameObject("Room");
+		roomObject.SetActive(false);
+		panel.roomTemplate = roomObject.AddComponent<RoomView>();
+		panel.roomTemplate.doors = new[] { new GameObject("Door").AddComponent<DoorView>() };
+		panel.roomTemplate.doors[0].costGems = new GemView[0];
+		panel.roomTemplate.doors[0].transform.SetParent(roomObject.transform);
+		panelObject.SetActive(true);
+		StandInHost.Frame();
+
+		panel.UpdateFromGameView(gv);
+		StandInHost.Frame();
+		Assert.True(panel.Open);
+		Assert.Equal(found, panel.spread.Contents<RoomView>().Select(rv => rv.GameRoom.Tile.id));
+		// The first tile dragged to the far end of the row.
+		DragFirst(panel.spread, 1000);
+		panel.ConfirmPermutation();
+		found.Add(found[0]);
+		found.RemoveAt(0);
+		// The first of the chosen order is the next tile drawn, from the end of the stack.
+		Assert.Null(gs.subseq);
+		Assert.Equal(found, gs.tileStack.Skip(gs.tileStack.Count - 5).Reverse().Select(t => t.id));
 	}
 }
