@@ -114,4 +114,27 @@ public class ViewsTests {
 		Assert.Null(gs.subseq);
 		Assert.Equal(found, gs.tileStack.Skip(gs.tileStack.Count - 5).Reverse().Select(t => t.id));
 	}
+
+	[Fact]
+	public void ThePasswordResetFormStopsAtAnEmptyOrMalformedAddress() {
+		StandInHost.Reset();
+		var form = new GameObject("Reset").AddComponent<ResetPassword>();
+		// No network manager: the form must not get as far as sending anything.
+		form.loginArea = new GameObject("Login").AddComponent<LoginArea>();
+		form.errorMessage = new GameObject("Error").AddComponent<ErrorMessage>();
+		form.errorMessage.text = new GameObject("Text").AddComponent<TextMeshProUGUI>();
+		form.errorMessage.window = new GameObject("Window").AddComponent<HideActive>();
+		var input = form.emailInput = new GameObject("Email").AddComponent<TMP_InputField>();
+		input.placeholder = new GameObject("Placeholder").AddComponent<TextMeshProUGUI>();
+		input.textComponent = new GameObject("Typed").AddComponent<TextMeshProUGUI>();
+
+		// An empty field flashes its placeholder, a typed one its text.
+		foreach (var (typed, flagged) in new[] { ("", input.placeholder), ("bob.example.com", input.textComponent) }) {
+			input.text = typed;
+			form.errorMessage.text.text = "";
+			form.Execute();
+			Assert.Equal("Enter Email", form.errorMessage.text.text);
+			Assert.True(LeanTween.isTweening(flagged.gameObject));
+		}
+	}
 }
