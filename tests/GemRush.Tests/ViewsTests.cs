@@ -66,26 +66,60 @@ public class ViewsTests {
 		Assert.Equal(100f, fromB, 3);
 	}
 
-	[Fact]
-	public void TheScryingPoolSendsTheDraggedOrderOfItsTiles() {
+	// A two-player game past its setup, and the game view as the scene holds it (its Start not
+	// run), showing the current player's seat as AllowViewpointChange would.
+	static GameState NewGameView() {
 		StandInHost.Reset();
 		RoomTiles.LoadFromString(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "RoomTiles.csv")));
 		var gs = new GameState { rand = new SysIRand(new System.Random(4)) };
 		gs.DoOrder(Order.NewGame(GameMode.Rush, new[] { Gem.RawHope, Gem.Permafrost }));
 		gs.authoritative = true;
 		gs.AutoAdvance();
-		gs.StartSubseq(RoomTiles.deck.First(t => t.name == "Scrying Pool").ability, false);
-		gs.AutoAdvance();
-		var found = gs.tilesFound.Select(t => t.id).ToList();
-		Assert.Equal(5, found.Count);
-
-		// The game view as the scene holds it, showing the current player's seat.
 		var viewObject = new GameObject("GameView");
 		viewObject.SetActive(false);
 		var gv = viewObject.AddComponent<GameView>();
 		gv.gameState = gs;
 		gv.networkManager = viewObject.AddComponent<NetworkManager>();
 		typeof(GameView).GetField("_currentViewpoint", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(gv, gs.currentPlayerNum);
+		return gs;
+	}
+
+	static DoorView NewDoor(Transform room) {
+		var door = new GameObject("Door").AddComponent<DoorView>();
+		door.costGems = new GemView[0];
+		door.transform.SetParent(room);
+		return door;
+	}
+
+	[Fact]
+	public void ADoorClickToEmptySpaceStartsBuildingThere() {
+		var gs = NewGameView();
+		Loc start = gs.CurrentPlayer.Loc;
+		var startRoom = (Room)gs.map[start];
+		var dir = EnumUtil.GetValues<Direction>().First(d => startRoom.GetDoor(d) != null && gs.map[(Loc)gs.map.GoFrom(start, d)] == null);
+		var roomObject = new GameObject("Room");
+		roomObject.SetActive(false);
+		var room = roomObject.AddComponent<RoomView>();
+		room.mapView = new GameObject("Map").AddComponent<MapView>();
+		room.loc = start;
+		room.doors = Enumerable.Range(0, 4).Select(i => NewDoor(roomObject.transform)).ToArray();
+		roomObject.SetActive(true);
+		room.GameRoom = startRoom;
+
+		// The door views are in the tile's own directions, turned with the room.
+		var door = room.doors[(int)Directions.RotateBy(dir, -startRoom.tileRotation)];
+		door.OnPointerClick(new PointerEventData(null) { button = PointerEventData.InputButton.Left });
+		Assert.Equal(TurnPhase.Build, gs.Phase);
+		Assert.Equal(dir, gs.buildDirection);
+	}
+
+	[Fact]
+	public void TheScryingPoolSendsTheDraggedOrderOfItsTiles() {
+		var gs = NewGameView();
+		gs.StartSubseq(RoomTiles.deck.First(t => t.name == "Scrying Pool").ability, false);
+		gs.AutoAdvance();
+		var found = gs.tilesFound.Select(t => t.id).ToList();
+		Assert.Equal(5, found.Count);
 
 		var panelObject = new GameObject("ScryingPool");
 		panelObject.SetActive(false);
@@ -95,13 +129,11 @@ public class ViewsTests {
 		var roomObject = new GameObject("Room");
 		roomObject.SetActive(false);
 		panel.roomTemplate = roomObject.AddComponent<RoomView>();
-		panel.roomTemplate.doors = new[] { new GameObject("Door").AddComponent<DoorView>() };
-		panel.roomTemplate.doors[0].costGems = new GemView[0];
-		panel.roomTemplate.doors[0].transform.SetParent(roomObject.transform);
+		panel.roomTemplate.doors = new[] { NewDoor(roomObject.transform) };
 		panelObject.SetActive(true);
 		StandInHost.Frame();
 
-		panel.UpdateFromGameView(gv);
+		panel.UpdateFromGameView(GameView.one);
 		StandInHost.Frame();
 		Assert.True(panel.Open);
 		Assert.Equal(found, panel.spread.Contents<RoomView>().Select(rv => rv.GameRoom.Tile.id));
