@@ -151,7 +151,7 @@ public sealed class GameViewScene {
 		prefs.boolPrefs = new List<BoolPref> { new BoolPref { name = "ReplayOnLoad" }, new BoolPref { name = "UI.Enlarge" } };
 		var gems = Add<GemCatalog>(r);
 		gems.gemColors = new Color[11];
-		gems.gemSprites = gems.cardExtraGems = gems.playerSprites = gems.dotSprites = new Sprite[11];
+		gems.gemSprites = gems.cardExtraGems = gems.playerSprites = gems.dotSprites = new Sprite[14];
 		var routes = Add<RoutingCatalog>(r);
 		routes.uncoloredMarkers = routes.coloredMarkers = new Sprite[4];
 		routes.dotsPerTile = new[] { 4f, 0f, 0f, 4f };
@@ -209,8 +209,10 @@ public sealed class GameViewScene {
 		gv.pauseMenu = Add<PauseMenu>(r);
 
 		var construction = gv.constructionPanel = Panel<ConstructionPanel>(r);
-		construction.gemTemplate = Make("Gem", prefabs).AddComponent<GemView>();
-		construction.gemTemplate.mainImage = Add<Image>(construction.gemTemplate.transform);
+		var gem = construction.gemTemplate = Make("Gem", prefabs).AddComponent<GemView>();
+		gem.mainImage = Add<Image>(gem.transform);
+		gem.secondImage = Add<Image>(gem.transform);
+		gem.skillImage = Add<Image>(gem.transform);
 		construction.costGemContainer = Make("Cost", construction.transform).transform;
 		construction.spentGemContainer = Make("Spent", construction.transform).transform;
 		construction.extraGemContainer = Make("Extra", construction.transform).transform;

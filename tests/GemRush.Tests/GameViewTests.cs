@@ -1,0 +1,128 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Calvabex;
+using Calvabex.GemRush;
+using UnityEngine;
+using Xunit;
+
+// GameView's jobs in the game board's scene: hotseat games played by the orders TryOrder sends, the local
+// save and its resume, the replay, and the tutorial.
+[Collection("Engine")]
+public class GameViewTests {
+	static IEnumerable<int[]> Subsets(IList<int> ids) {
+		if (ids.Count > 8) return Enumerable.Range(0, ids.Count + 1).Select(k => ids.Take(k).ToArray());
+		return Enumerable.Range(0, 1 << ids.Count).Select(m => ids.Where((id, i) => (m & (1 << i)) != 0).ToArray());
+	}
+
+	// The seat at the board picks a legal order, mostly the first of these (pay, keep, build), now and then
+	// ending its move.
+	static Order Pick(GameState gs, System.Random rnd) {
+		var cands = new List<Order>();
+		cands.AddRange(Enumerable.Range(0, 4).Select(Order.RotateTile));
+		cands.AddRange(Subsets(gs.CurrentPlayer.hand.Select(c => c.id).ToList()).Select(s => new Order(OrderType.ChooseCard, s)));
+		cands.AddRange(Subsets(gs.gemFound.Select(c => c.id).ToList()).Select(s => new Order(OrderType.ChooseCard, s)));
+		cands.Add(new Order(OrderType.ChooseCard, gs.tilesFound.Select(t => t.id)));
+		cands.AddRange(Gems.All.SelectMany(g => new[] { new Order(OrderType.NameGems, (int)g), new Order(OrderType.NameGems, (int)g, ((int)g + 1) % 11) }));
+		cands.AddRange(EnumUtil.GetValues<Direction>().Select(Order.BuildInDir));
+		cands.Add(Order.UseRoom);
+		cands.AddRange(gs.map.Select(kvp => kvp.Key).Concat(gs.map.AllBuildSites()).Select(Order.ToLoc));
+		cands.AddRange(gs.players.Select(p => new Order(OrderType.ChoosePlayer, p.playerNum)));
+		cands.AddRange(new[] { new Order(OrderType.Confirm), new Order(OrderType.Cancel), Order.DefaultAction });
+		var legal = cands.Where(o => gs.CanDoOrder(o) == OrderLegality.Legal).ToList();
+		Assert.NotEmpty(legal);
+		double roll = rnd.NextDouble();
+		if (roll < 0.15 && legal.Contains(Order.DefaultAction)) return Order.DefaultAction;
+		return roll < 0.6 ? legal[0] : legal[rnd.Next(legal.Count)];
+	}
+
+	// Hotseat play until the game ends or has run maxTurns: in Rush the switch button hides the last seat's
+	// hand and the switch panel then shows the seat whose turn it is; that seat sends its order, or in
+	// Crisis burns from the deck with the burn button.
+	static void Play(GameViewScene scene, int seed, int maxTurns) {
+		var rnd = new System.Random(seed);
+		GameView gv = scene.view;
+		GameState gs = scene.State;
+		while (!gs.gameIsOver && gs.turnNum <= maxTurns) {
+			if (!gv.ClientHasControl) {
+				Assert.True(gv.viewpointSwitchButton.activeSelf);
+				gv.AllowViewpointChange();
+				Assert.Equal(-1, gv.ViewpointPlayerNum);
+				Assert.True(gv.switchViewpointPanel.Open);
+				gv.AllowViewpointChange();
+			}
+			Assert.True(gv.ClientHasControl);
+			if (gs.Phase == TurnPhase.Burn && gs.subseq == null) {
+				Assert.True(gv.burnButton.activeSelf);
+				int burned = gs.gemBurned.Count;
+				gv.BurnConsideredCards();
+				Assert.Equal(burned + GameState.cardsBurnedPerTurn, gs.gemBurned.Count);
+			} else {
+				Assert.Equal(OrderLegality.Legal, gv.TryOrder(Pick(gs, rnd)));
+			}
+			StandInHost.Frame();
+		}
+	}
+
+	static PlayerControlType[] Humans(int seats) {
+		return Enumerable.Repeat(PlayerControlType.LocalHuman, seats).ToArray();
+	}
+
+	// The board shows the game's rooms and the hands of the seats.
+	static void AssertViewsMatch(GameViewScene scene) {
+		GameState gs = scene.State;
+		GameView gv = scene.view;
+		StandInHost.RunUntil(() => false, 1f);
+		Assert.Equal(gs.map.Count(), gv.mapView.rooms.Count);
+		foreach (var kv in gs.map) Assert.Same(kv.Value, gv.mapView.rooms[kv.Key].GameRoom);
+		foreach (DwarfStatus dwarf in gv.playerList.dwarfDisplays.Where(d => d.gameObject.activeSelf && d.playerNum >= 0)) {
+			Assert.Equal(gs.players[dwarf.playerNum].hand.Select(c => c.id).OrderBy(id => id), dwarf.hand.Cards().Select(c => c.id).OrderBy(id => id));
+		}
+		Assert.Equal("", scene.errors.ToString());
+	}
+
+	static string Snapshot(GameState gs) {
+		return string.Join(" | ", gs.players.Select(p => p.score + " " + p.skill + " " + p.Loc + " [" + string.Join(",", p.hand.Select(c => c.id)) + "]"))
+			+ " | " + string.Join(" ", gs.map.OrderBy(kvp => kvp.Key.x).ThenBy(kvp => kvp.Key.y).Select(kvp => kvp.Key + "=" + kvp.Value.Tile.id + "/" + kvp.Value.tileRotation))
+			+ " | " + gs.currentPlayerNum + " " + gs.turnNum + " " + gs.Phase + " " + gs.subseq?.drawType + " " + gs.subseqPhase + " " + gs.tentativeMove + " " + gs.movesRemaining
+			+ " | " + gs.gemDraw.Count + " " + string.Join(",", gs.gemDiscard.Select(c => c.id)) + " " + gs.gemBurned.Count;
+	}
+
+	static void StartRush(GameViewScene scene, int seats) {
+		var gems = new[] { Gem.Electrum, Gem.Soulstone, Gem.FireRuby }.Take(seats);
+		scene.view.StartGame(Order.NewGame(GameMode.Rush, 3, gems, (int)GameSetupFlags.SkillModeNormal), Humans(seats));
+	}
+
+	[Fact]
+	public void AHotseatRushGameIsPlayedToItsEndOnTheBoard() {
+		var scene = new GameViewScene();
+		// A start room that draws no cards, with hands that pay for none of its doors, can stall a game:
+		// the seats then start a new one from the lobby.
+		for (int game = 0; scene.State == null || !scene.State.gameIsOver; game++) {
+			Assert.True(game < 4);
+			StartRush(scene, 3);
+			Play(scene, game, 60);
+		}
+		Assert.True(scene.State.players.Max(p => p.score) >= 3);
+		Assert.Equal(2, scene.State.currentPlayerNum);
+		StandInHost.Frame();
+		Assert.True(scene.view.winRushPanel.Open);
+		Assert.Equal(OrderLegality.GameOver, scene.view.TryOrder(Order.DefaultAction));
+		Assert.Equal("The game has ended", scene.Message);
+		AssertViewsMatch(scene);
+	}
+
+	[Fact]
+	public void AHotseatCrisisGameIsPlayedToItsEndOnTheBoard() {
+		var scene = new GameViewScene();
+		scene.view.StartGame(Order.NewGame(GameMode.Crisis, new[] { Gem.Obsidian, Gem.StarTear }, (int)GameSetupFlags.SkillModeSame), Humans(2));
+		Play(scene, 2, 30);
+		Assert.True(scene.State.gameIsOver);
+		Assert.Equal(24, scene.State.turnNum);
+		Assert.Equal(75, scene.State.gemBurned.Count);
+		StandInHost.Frame();
+		Assert.True(scene.view.winCrisisPanel.Open);
+		AssertViewsMatch(scene);
+	}
+}
