@@ -16,8 +16,15 @@ public class GameViewTests {
 		return Enumerable.Range(0, 1 << ids.Count).Select(m => ids.Where((id, i) => (m & (1 << i)) != 0).ToArray());
 	}
 
-	// The seat at the board picks a legal order, mostly the first of these (pay, keep, build), now and then
-	// ending its move.
+	// Whether the hand pays for the door this Build order opens (tried on a copy of the game).
+	static bool Payable(GameState gs, Order build) {
+		GameState copy = gs.Copy();
+		return copy.DoOrder(build) == OrderLegality.Legal
+			&& Subsets(copy.CurrentPlayer.hand.Select(c => c.id).ToList()).Any(ids => copy.CanDoOrder(new Order(OrderType.ChooseCard, ids)) == OrderLegality.Legal);
+	}
+
+	// The seat at the board picks a legal order: mostly a door its hand pays for, else the room's ability,
+	// else the first of these (pay, keep, rotate), now and then ending its move or anything legal.
 	static Order Pick(GameState gs, System.Random rnd) {
 		var cands = new List<Order>();
 		cands.AddRange(Enumerable.Range(0, 4).Select(Order.RotateTile));
@@ -33,8 +40,12 @@ public class GameViewTests {
 		var legal = cands.Where(o => gs.CanDoOrder(o) == OrderLegality.Legal).ToList();
 		Assert.NotEmpty(legal);
 		double roll = rnd.NextDouble();
-		if (roll < 0.15 && legal.Contains(Order.DefaultAction)) return Order.DefaultAction;
-		return roll < 0.6 ? legal[0] : legal[rnd.Next(legal.Count)];
+		Order build = legal.FirstOrDefault(o => o.type == OrderType.Build && Payable(gs, o));
+		if (build != null && roll < 0.8) return build;
+		if (roll < 0.1 && legal.Contains(Order.DefaultAction)) return Order.DefaultAction;
+		if (roll < 0.6 && legal.Contains(Order.UseRoom)) return Order.UseRoom;
+		legal.RemoveAll(o => o.type == OrderType.Build && o != build);
+		return roll < 0.8 ? legal[0] : legal[rnd.Next(legal.Count)];
 	}
 
 	// Hotseat play until the game ends or has run maxTurns: in Rush the switch button hides the last seat's
@@ -61,7 +72,9 @@ public class GameViewTests {
 			} else {
 				Assert.Equal(OrderLegality.Legal, gv.TryOrder(Pick(gs, rnd)));
 			}
+			// The next order waits for the cards to reach their places, as the bot loop does.
 			StandInHost.Frame();
+			while (Time.realtimeSinceStartup <= gv.cardAreaManager.AnimationFinishTime) StandInHost.Frame(0.1f);
 		}
 	}
 
@@ -102,7 +115,7 @@ public class GameViewTests {
 		for (int game = 0; scene.State == null || !scene.State.gameIsOver; game++) {
 			Assert.True(game < 4);
 			StartRush(scene, 3);
-			Play(scene, game, 60);
+			Play(scene, game, 90);
 		}
 		Assert.True(scene.State.players.Max(p => p.score) >= 3);
 		Assert.Equal(2, scene.State.currentPlayerNum);
