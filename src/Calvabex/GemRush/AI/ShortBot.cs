@@ -254,6 +254,8 @@ namespace Calvabex.GemRush.AI
 					plan.movesDelta = warped || farAway ? 0 : -1;
 					GemGroup paid = new GemGroup(cards, sim, me);
 					plan.pointsDelta = door.points + Math.Max(0, paid[Gem.Orichalcum] - door.cost[Gem.Orichalcum]);
+					// Oblation pays the missing gems with points.
+					if (me.HasSkill(Skill.Oblation)) plan.pointsDelta -= paid.MissingGemsWhenPayingFor(door.cost, me, warped);
 					plans.Add(plan);
 				}
 			}
