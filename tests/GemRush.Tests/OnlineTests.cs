@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using Calvabex.GemRush;
 using Calvabex.GemRushServer;
 using Calvabex.GemRushServer.Transmission;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace GemRush.Tests {
@@ -15,10 +18,12 @@ namespace GemRush.Tests {
 	[Collection("Engine")]
 	public class OnlineTests : IDisposable {
 		readonly StandInServer server = new StandInServer();
+		// Saved logins go to a folder of their own, not the player's.
+		readonly string dataDir = Path.Combine(Path.GetTempPath(), "gemrush-online-" + Guid.NewGuid().ToString("N"));
 
 		public OnlineTests() {
+			Environment.SetEnvironmentVariable("GEMRUSH_DATA_DIR", dataDir);
 			StandInHost.Reset();
-			PlayerPrefs.DeleteAll();
 			var probe = new TcpListener(IPAddress.Loopback, 0);
 			probe.Start();
 			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
@@ -29,8 +34,10 @@ namespace GemRush.Tests {
 
 		public void Dispose() {
 			StandInHost.Reset();
-			PlayerPrefs.DeleteAll();
 			server.Stop();
+			Environment.SetEnvironmentVariable("GEMRUSH_SERVER_URL", null);
+			Environment.SetEnvironmentVariable("GEMRUSH_DATA_DIR", null);
+			Directory.Delete(dataDir, true);
 		}
 
 		static NetworkManager Start() {
@@ -44,15 +51,36 @@ namespace GemRush.Tests {
 			return result;
 		}
 
+		/// <summary>
+		/// The login panel, with the name and password typed in.
+		/// </summary>
+		static LoginControl LoginForm(NetworkManager nm, string name, string password) {
+			var form = new GameObject("Login").AddComponent<LoginControl>();
+			form.loginArea = new GameObject("Area").AddComponent<LoginArea>();
+			form.loginArea.netMgr = nm;
+			form.loginArea.currentName = new GameObject("Name").AddComponent<TextMeshProUGUI>();
+			form.errorMessage = new GameObject("Error").AddComponent<ErrorMessage>();
+			form.errorMessage.text = new GameObject("Text").AddComponent<TextMeshProUGUI>();
+			form.errorMessage.window = new GameObject("Window").AddComponent<HideActive>();
+			form.usernameInput = new GameObject("User").AddComponent<TMP_InputField>();
+			form.passwordInput = new GameObject("Pass").AddComponent<TMP_InputField>();
+			form.rememberMe = new GameObject("Remember").AddComponent<Toggle>();
+			StandInHost.Frame();
+			form.usernameInput.text = name;
+			form.passwordInput.text = password;
+			return form;
+		}
+
 		[Fact]
 		public void CreatedAccountLogsInWithItsPassword() {
 			var created = Login(Start(), LoginRequest.CreateWithPass("Alice", Auth.ClientHash("secret")));
 			StandInHost.Reset();
 			var nm = Start();
-			var result = Login(nm, LoginRequest.Pass("alice", Auth.ClientHash("secret")));
-			Assert.True(nm.LoggedIn);
+			var form = LoginForm(nm, "alice", "secret");
+			form.LoginWithPassword();
+			Assert.True(StandInHost.RunUntil(() => nm.LoggedIn));
 			Assert.Equal(created.userID, nm.OurUserID);
-			Assert.Equal("Alice", result.displayName);
+			Assert.True(StandInHost.RunUntil(() => form.loginArea.currentName.text == "Alice"));
 		}
 
 		[Fact]
@@ -60,10 +88,10 @@ namespace GemRush.Tests {
 			Login(Start(), LoginRequest.CreateWithPass("Bob", Auth.ClientHash("secret")));
 			StandInHost.Reset();
 			var nm = Start();
-			Response<LoginResult> failure = null;
-			nm.Login(LoginRequest.Pass("Bob", Auth.ClientHash("guess")), false, null, r => failure = r);
-			Assert.True(StandInHost.RunUntil(() => failure != null));
-			Assert.Equal("Incorrect name or password", failure.message);
+			var form = LoginForm(nm, "Bob", "guess");
+			form.LoginWithPassword();
+			Assert.True(StandInHost.RunUntil(() => form.errorMessage.text.text != ""));
+			Assert.Equal("Incorrect name or password", form.errorMessage.text.text);
 			Assert.False(nm.LoggedIn);
 		}
 
