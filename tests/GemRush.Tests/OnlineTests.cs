@@ -105,19 +105,31 @@ namespace GemRush.Tests {
 		}
 
 		[Fact]
-		public void AddedReceiverIsListed() {
+		public void DeviceAgreedToNotificationsIsListed() {
+			new GameObject("Firebase").AddComponent<FirebaseManager>();
 			var nm = Start();
+			var question = nm.notificationQuestion = new GameObject("Question").AddComponent<NotificationQuestion>();
+			question.items = new List<Hideable>();
+			question.inverted = new List<Hideable>();
+			question.nicknameInput = new GameObject("Nickname").AddComponent<TMP_InputField>();
 			Login(nm, LoginRequest.CreateWithPass("Dave", Auth.ClientHash("secret")));
-			long id = 0;
-			nm.AddReceiver(new ReceiverCreationRequest { style = Receiver.Style.Firebase, address = "fcm-token", nickname = "Phone" }, r => id = r);
-			Assert.True(StandInHost.RunUntil(() => id != 0));
+			// Asked once the account's receivers are in and this device is not among them.
+			Assert.True(StandInHost.RunUntil(() => question.nicknameInput.text != ""));
+			question.nicknameInput.text = "Phone";
+			question.Yes();
+			// The answer sends no reply to wait for: the list is asked again until the device shows.
 			List<Receiver> listed = null;
-			nm.GetReceivers(r => listed = r);
-			Assert.True(StandInHost.RunUntil(() => listed != null));
+			bool asking = false;
+			Assert.True(StandInHost.RunUntil(() => {
+				if (!asking) {
+					asking = true;
+					nm.GetReceivers(r => { listed = r; asking = false; });
+				}
+				return listed != null && listed.Count > 0;
+			}));
 			var rec = Assert.Single(listed);
-			Assert.Equal(id, rec.id);
 			Assert.Equal("Phone", rec.nickname);
-			Assert.Equal("fcm-token", rec.address);
+			Assert.Equal(FirebaseManager.token, rec.address);
 		}
 	}
 }
