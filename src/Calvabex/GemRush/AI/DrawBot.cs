@@ -28,8 +28,7 @@ namespace Calvabex.GemRush.AI
 				base.RateDraws(plan, ability);
 				return;
 			}
-			List<Door> doors = OpenDoors();
-			float pointsNow = BestDoorPoints(me.hand, doors);
+			float pointsNow = HandPoints(me.hand);
 			float points = 0;
 			float cards = 0;
 			for (int i = 0; i < drawTrials; i++)
@@ -43,7 +42,7 @@ namespace Calvabex.GemRush.AI
 				{
 					List<Card> kept = sample.autoCards.Concat(picks).ToList();
 					float keptCards = ratePredictedDraws ? kept.Sum(card => CardWeight(card)) : kept.Count;
-					float keptPoints = Math.Max(0, BestDoorPoints(me.hand.Concat(kept), doors) - pointsNow);
+					float keptPoints = Math.Max(0, HandPoints(me.hand.Concat(kept)) - pointsNow);
 					float value = pointValue * keptPoints + CardValue * keptCards;
 					if (value > bestValue)
 					{
@@ -57,36 +56,6 @@ namespace Calvabex.GemRush.AI
 			}
 			plan.pointsDelta += points / drawTrials;
 			plan.cardsDelta += cards / drawTrials;
-		}
-
-		/// <summary>
-		/// The doors into open space of the rooms within this turn's reach.
-		/// </summary>
-		List<Door> OpenDoors()
-		{
-			var doors = new List<Door>();
-			foreach (KeyValuePair<Loc, IRoom> kvp in sim.map)
-			{
-				IRoom room = kvp.Value;
-				if (room.distFromPlayer < 0 || room.distFromPlayer >= sim.movesRemaining) continue;
-				foreach (Direction dir in EnumUtil.GetValues<Direction>())
-				{
-					Loc? site = room.GetDoor(dir) == null ? null : sim.map.GoFrom(kvp.Key, dir);
-					if (site != null && sim.map[site.Value] == null) doors.Add(room.GetDoor(dir));
-				}
-			}
-			return doors;
-		}
-
-		float BestDoorPoints(IEnumerable<Card> cards, List<Door> doors)
-		{
-			GemGroup gems = new GemGroup(cards, sim, me);
-			int best = 0;
-			foreach (Door door in doors)
-			{
-				if (door.points > best && gems.MissingGemsWhenPayingFor(door.cost, me) == 0) best = door.points;
-			}
-			return best;
 		}
 	}
 }

@@ -48,6 +48,7 @@ namespace Calvabex.GemRush.AI
 		protected Player me;
 		protected IRand thinkRand;
 		List<Card> unseen;
+		List<Door> openDoors;
 
 		public ShortBot(IRand rand, int drawTrials)
 		{
@@ -80,6 +81,7 @@ namespace Calvabex.GemRush.AI
 			sim = live.Copy();
 			me = sim.CurrentPlayer;
 			unseen = null;
+			openDoors = null;
 			List<TPlan> plans = FormPlans();
 			foreach (TPlan plan in plans)
 			{
@@ -136,8 +138,11 @@ namespace Calvabex.GemRush.AI
 					use.cardsDelta = 0.3f; // draw one, then discard one: a better hand
 					return new List<TPlan> { use, NewPlan(new Order(OrderType.Cancel)) };
 				case TurnPhase.Discard:
-					return me.hand.SubsequencesOfLength(me.hand.Count - me.CurrentHandLimit).Take(maxChoices)
-						.Select(cards => CardPlan(OrderType.ChooseCard, cards, -1)).ToList();
+					return me.hand.SubsequencesOfLength(me.hand.Count - me.CurrentHandLimit).Take(maxChoices).Select(cards => {
+						TPlan plan = CardPlan(OrderType.ChooseCard, cards, -1);
+						plan.rating = pointValue * HandPoints(me.hand.Except(cards)) / 2;
+						return plan;
+					}).ToList();
 				case TurnPhase.Move:
 					return MovePlans();
 				case TurnPhase.Build:
@@ -447,8 +452,11 @@ namespace Calvabex.GemRush.AI
 					{
 						bool all = sub.criteria == null || sub.drawType == SubseqType.DigChoose;
 						List<Card> pickable = sim.gemFound.Where(card => all || !sub.criteria(card, sim)).ToList();
-						plans = pickable.SubsequencesOfLength(Math.Min(sub.selectAmount, pickable.Count)).Take(maxChoices)
-							.Select(cards => CardPlan(OrderType.ChooseCard, cards, 1)).ToList();
+						plans = pickable.SubsequencesOfLength(Math.Min(sub.selectAmount, pickable.Count)).Take(maxChoices).Select(cards => {
+							TPlan plan = CardPlan(OrderType.ChooseCard, cards, 1);
+							plan.rating = pointValue * HandPoints(me.hand.Concat(cards)) / 2;
+							return plan;
+						}).ToList();
 					}
 					break;
 				case SubseqPhase.MysticElevator:
@@ -667,6 +675,37 @@ namespace Calvabex.GemRush.AI
 				if (rotateForSkills && door.cost[me.colorGem] > 0) value += 10;
 			}
 			return value;
+		}
+
+		/// <summary>
+		/// The points the cards go toward: the most of any door into open space within this turn's
+		/// reach, half of it for the share of its gems they pay, all of it if they pay it all.
+		/// </summary>
+		protected float HandPoints(IEnumerable<Card> cards)
+		{
+			if (openDoors == null)
+			{
+				openDoors = new List<Door>();
+				foreach (KeyValuePair<Loc, IRoom> kvp in sim.map)
+				{
+					if (kvp.Value.distFromPlayer < 0 || kvp.Value.distFromPlayer >= sim.movesRemaining) continue;
+					foreach (Direction dir in EnumUtil.GetValues<Direction>())
+					{
+						Door door = kvp.Value.GetDoor(dir);
+						Loc? site = door == null ? null : sim.map.GoFrom(kvp.Key, dir);
+						if (site != null && sim.map[site.Value] == null) openDoors.Add(door);
+					}
+				}
+			}
+			GemGroup gems = new GemGroup(cards, sim, me);
+			float best = 0;
+			foreach (Door door in openDoors)
+			{
+				int cost = door.cost.Count;
+				int missing = gems.MissingGemsWhenPayingFor(door.cost, me);
+				best = Math.Max(best, missing == 0 ? door.points : door.points * (cost - missing) / (2f * cost));
+			}
+			return best;
 		}
 
 		static bool Discardable(Card card, DiscardType discard)
