@@ -29,6 +29,8 @@ public sealed class GameViewScene {
 	}
 
 	static readonly TextWriter stderr = Console.Error;
+	// No beforefieldinit: stderr is read before the first scene redirects the error output.
+	static GameViewScene() {}
 
 	// Passes log lines on to the test output, keeping the errors and exceptions.
 	sealed class ErrorLog : StringWriter {
