@@ -1,0 +1,149 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using Calvabex;
+using Calvabex.GemRush;
+using Calvabex.GemRushServer;
+using Calvabex.GemRushServer.Transmission;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+namespace GemRush.Tests {
+	/// <summary>
+	/// The achievements as the scene joins them: the views, the toast, the account's loader.
+	/// </summary>
+	[Collection("Engine")]
+	public class AchievementGameTests : IDisposable {
+		public AchievementGameTests() {
+			StandInHost.Reset();
+			PlayerPrefs.DeleteAll();
+		}
+
+		public void Dispose() {
+			StandInHost.Reset();
+			PlayerPrefs.DeleteAll();
+		}
+
+		// The scene's achievement object: the shipped definitions, and the loader T when given.
+		static UnityAchievementLoader NewAchievements<T>() where T : UnityAchLoader {
+			var go = new GameObject("Achievements");
+			go.SetActive(false);
+			var achs = go.AddComponent<UnityAchievementLoader>();
+			achs.achievementDefinitions = new TextAsset(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "Achievements.txt")));
+			achs.loaders = typeof(T) == typeof(UnityAchLoader) ? new UnityAchLoader[0] : new UnityAchLoader[] { go.AddComponent<T>() };
+			go.SetActive(true);
+			return achs;
+		}
+
+		// A view with a name and a progress text, on an inactive object as a template is.
+		static T NewView<T>(string name, Transform parent = null) where T : AchView {
+			var go = new GameObject(name);
+			go.SetActive(false);
+			go.transform.SetParent(parent, false);
+			var view = go.AddComponent<T>();
+			view.nameText = new GameObject("Name").AddComponent<TextMeshProUGUI>();
+			view.nameText.transform.SetParent(go.transform, false);
+			view.progressText = new GameObject("Progress").AddComponent<TextMeshProUGUI>();
+			view.progressText.transform.SetParent(go.transform, false);
+			return view;
+		}
+
+		static AchListView NewList(UnityAchievementLoader achs, Transform parent = null) {
+			var go = new GameObject("List");
+			go.SetActive(false);
+			go.transform.SetParent(parent, false);
+			var list = go.AddComponent<AchListView>();
+			list.achievements = achs;
+			list.achViewTemplate = NewView<AchView>("Entry", go.transform);
+			list.container = new GameObject("Container").transform;
+			list.container.SetParent(go.transform, false);
+			list.scoreText = go.AddComponent<TextMeshProUGUI>();
+			return list;
+		}
+
+		static string[] Entries(AchListView list) {
+			return list.container.Cast<Transform>().Select(t => t.GetComponent<AchView>().nameText.text).ToArray();
+		}
+
+		[Fact]
+		public void ListAndDetailShowProgressTiersAndMembers() {
+			var achs = NewAchievements<UnityAchLoader>();
+			AchievementManager achMgr = achs.achMgr;
+			achMgr.NoteProgress("fobla", 3);
+			achMgr.NoteProgress("points", 120);
+			achMgr.NoteProgress("p2", 1);
+			var list = NewList(achs);
+			list.gameObject.SetActive(true);
+			StandInHost.Frame();
+			string[] entries = Entries(list);
+			Assert.Equal(achMgr.Count, entries.Length);
+			Assert.Equal("Introduction", entries[0]);
+			Assert.Equal("25 / " + achMgr.Sum(a => a.Value), list.scoreText.text);
+
+			// The detail of a tiered achievement shows its next tier and lists all of them.
+			var detail = NewView<AchDetailView>("Detail");
+			detail.tiersComplete = detail.gameObject.AddComponent<TextMeshProUGUI>();
+			detail.tierList = NewList(achs, detail.transform);
+			detail.collectionList = NewList(achs, detail.transform);
+			detail.tierList.showInvisible = true;
+			detail.tierList.updateOnEnable = detail.collectionList.updateOnEnable = false;
+			detail.gameObject.SetActive(true);
+			detail.ShowAchievement(achMgr["points"]);
+			Assert.Equal("1 of 3", detail.tiersComplete.text);
+			Assert.Equal("Miner", detail.nameText.text);
+			Assert.Equal("120 / 500", detail.progressText.text);
+			Assert.Equal(new[] { "Prospector", "Miner", "Mine Owner" }, Entries(detail.tierList));
+			detail.ShowAchievement(achMgr["tables"]);
+			Assert.Equal("1 / 3", detail.progressText.text);
+			Assert.Equal(new[] { "Solo", "Duel", "Trio", "Quartet", "Quintet", "Sextet", "Full House" }, Entries(detail.collectionList));
+		}
+
+		[Fact]
+		public void AccountProgressIsSentAndLoadedAtLogin() {
+			var server = new StandInServer();
+			var probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			server.Start("http://127.0.0.1:" + port + "/");
+			Environment.SetEnvironmentVariable("GEMRUSH_SERVER_URL", server.Url);
+			try {
+				var request = LoginRequest.CreateWithPass("Erin", Auth.ClientHash("secret"));
+				for (int run = 0; run < 2; ++run) {
+					StandInHost.Reset();
+					var achs = NewAchievements<GemRushAchLoader>();
+					var netGo = new GameObject("Network");
+					netGo.SetActive(false);
+					var net = netGo.AddComponent<NetworkManager>();
+					net.achMgrRef = achs;
+					netGo.SetActive(true);
+					LoginResult result = null;
+					net.Login(request, false, r => result = r, r => throw new Exception(r == null ? "no reply" : r.message));
+					Assert.True(StandInHost.RunUntil(() => result != null));
+					if (run == 0) {
+						achs.achMgr.NoteProgress("points", 40);
+						// The queued change goes out at the loader's next Update; the account is read until it has it.
+						string stored = null;
+						bool asking = false;
+						Assert.True(StandInHost.RunUntil(() => {
+							if (!asking) {
+								asking = true;
+								net.GetAchievements(d => { stored = d.data; asking = false; });
+							}
+							return stored == "points:40";
+						}));
+						request = LoginRequest.Pass("Erin", Auth.ClientHash("secret"));
+					} else {
+						Assert.True(StandInHost.RunUntil(() => achs.achMgr["points"].Progress == 40));
+						Assert.Equal("Q" + result.userID, achs.achMgr.Profile.Name);
+					}
+				}
+			} finally {
+				server.Stop();
+			}
+		}
+	}
+}
