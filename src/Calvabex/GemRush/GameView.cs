@@ -2200,7 +2200,7 @@ namespace Calvabex.GemRush {
                             if (player.combinedDoorCost[gem] >= specialGemCost) {
                                 evocOne = false;
                             }
-                            if (player.combinedDoorCost[gem] <= specialGemCost) {
+                            if (player.combinedDoorCost[gem] >= specialGemCost) {
                                 special = false;
                             }
                         }
