@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -66,6 +67,52 @@ namespace GemRush.Tests {
 
 		static string[] Entries(AchListView list) {
 			return list.container.Cast<Transform>().Select(t => t.GetComponent<AchView>().nameText.text).ToArray();
+		}
+
+		[Fact]
+		public void AchievementsEarnedInALocalGameAreToasted() {
+			var scene = new GameViewScene();
+			// The profile has 499 of the 500 points Miner, the tier of Prospector, asks for.
+			PlayerPrefs.SetInt("Achievements.Default.points", 499);
+			var achs = NewAchievements<AchLoaderPlayerPrefs>();
+			var toastGo = new GameObject("Toast");
+			toastGo.SetActive(false);
+			var toast = toastGo.AddComponent<AchToastSteamLimiter>().GetComponent<AchToast>();
+			toast.achMgrRef = achs;
+			toast.achView = NewView<AchView>("Shown", toastGo.transform);
+			toast.achView.gameObject.SetActive(true);
+			toastGo.SetActive(true);
+			var shown = new List<string>();
+			toast.onShow += (time, ease) => shown.Add(toast.achView.nameText.text);
+			scene.view.achievementRef = achs;
+			StandInHost.Frame();
+
+			// A one-seat Rush game to 1 point, started until its first room has a door costing only the
+			// seat's colour (Fire Ruby); the seat holds just the cards that pay it.
+			Direction dir = default;
+			for (int tries = 0; ; ++tries) {
+				Assert.True(tries < 50);
+				scene.view.StartGame(Order.NewGame(GameMode.Rush, 1, new[] { Gem.FireRuby }, (int)GameSetupFlags.SkillModeNone), new[] { PlayerControlType.LocalHuman });
+				IRoom room = scene.State.TentativeRoom;
+				dir = EnumUtil.GetValues<Direction>().FirstOrDefault(d => room.GetDoor(d) != null && room.GetDoor(d).cost.All(g => g == Gem.FireRuby));
+				if (room.GetDoor(dir) != null && room.GetDoor(dir).cost.All(g => g == Gem.FireRuby)) break;
+			}
+			Player player = scene.State.CurrentPlayer;
+			var rubies = Cards.deck.Where(c => c.gems.SequenceEqual(new[] { Gem.FireRuby })).Take(scene.State.TentativeRoom.GetDoor(dir).cost.Count).ToList();
+			scene.State.gemDraw.AddRange(player.hand);
+			scene.State.gemDraw.RemoveAll(rubies.Contains);
+			player.hand.Clear();
+			player.hand.AddRange(rubies);
+			Assert.Equal(OrderLegality.Legal, scene.view.TryOrder(Order.BuildInDir(dir)));
+			Assert.Equal(OrderLegality.Legal, scene.view.TryOrder(new Order(OrderType.ChooseCard, rubies.Select(c => c.id))));
+			Assert.Equal(OrderLegality.Legal, scene.view.TryOrder(Order.RotateTile(Enumerable.Range(0, 4).First(r => scene.State.CanDoOrder(Order.RotateTile(r)) == OrderLegality.Legal))));
+			Assert.Equal(OrderLegality.Legal, scene.view.TryOrder(Order.DefaultAction));
+			Assert.True(scene.State.gameIsOver);
+
+			// Paid with no gem left over, a tier passed, the colour's cost above every other, the game's ends.
+			var earned = new[] { "Transmuter", "Miner", "Evocator", "Specialist", "Introduction", "Rusher", "Solo" };
+			Assert.True(StandInHost.RunUntil(() => earned.All(shown.Contains), 60f), string.Join(", ", shown));
+			Assert.Equal("", scene.errors.ToString());
 		}
 
 		[Fact]
