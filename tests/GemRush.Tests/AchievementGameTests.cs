@@ -89,21 +89,19 @@ namespace GemRush.Tests {
 
 			// A one-seat Rush game to 1 point, started until its first room has a door costing only the
 			// seat's colour (Fire Ruby); the seat holds just the cards that pay it.
-			Direction dir = default;
-			for (int tries = 0; ; ++tries) {
+			Door door = null;
+			for (int tries = 0; door == null; ++tries) {
 				Assert.True(tries < 50);
 				scene.view.StartGame(Order.NewGame(GameMode.Rush, 1, new[] { Gem.FireRuby }, (int)GameSetupFlags.SkillModeNone), new[] { PlayerControlType.LocalHuman });
-				IRoom room = scene.State.TentativeRoom;
-				dir = EnumUtil.GetValues<Direction>().FirstOrDefault(d => room.GetDoor(d) != null && room.GetDoor(d).cost.All(g => g == Gem.FireRuby));
-				if (room.GetDoor(dir) != null && room.GetDoor(dir).cost.All(g => g == Gem.FireRuby)) break;
+				door = EnumUtil.GetValues<Direction>().Select(scene.State.TentativeRoom.GetDoor).FirstOrDefault(d => d != null && d.cost.All(g => g == Gem.FireRuby));
 			}
 			Player player = scene.State.CurrentPlayer;
-			var rubies = Cards.deck.Where(c => c.gems.SequenceEqual(new[] { Gem.FireRuby })).Take(scene.State.TentativeRoom.GetDoor(dir).cost.Count).ToList();
+			var rubies = Cards.deck.Where(c => c.gems.SequenceEqual(new[] { Gem.FireRuby })).Take(door.cost.Count).ToList();
 			scene.State.gemDraw.AddRange(player.hand);
 			scene.State.gemDraw.RemoveAll(rubies.Contains);
 			player.hand.Clear();
 			player.hand.AddRange(rubies);
-			Assert.Equal(OrderLegality.Legal, scene.view.TryOrder(Order.BuildInDir(dir)));
+			Assert.Equal(OrderLegality.Legal, scene.view.TryOrder(Order.BuildInDir(door.direction)));
 			Assert.Equal(OrderLegality.Legal, scene.view.TryOrder(new Order(OrderType.ChooseCard, rubies.Select(c => c.id))));
 			Assert.Equal(OrderLegality.Legal, scene.view.TryOrder(Order.RotateTile(Enumerable.Range(0, 4).First(r => scene.State.CanDoOrder(Order.RotateTile(r)) == OrderLegality.Legal))));
 			Assert.Equal(OrderLegality.Legal, scene.view.TryOrder(Order.DefaultAction));
