@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -21,10 +22,12 @@ namespace GemRush.Tests {
 	[Collection("Engine")]
 	public class OnlineGameTests : IDisposable {
 		readonly StandInServer server = new StandInServer();
+		// Saved logins go to a folder of their own, not the player's (a GameViewScene picks its own).
+		readonly string dataDir = Path.Combine(Path.GetTempPath(), "gemrush-games-" + Guid.NewGuid().ToString("N"));
 
 		public OnlineGameTests() {
+			Environment.SetEnvironmentVariable("GEMRUSH_DATA_DIR", dataDir);
 			StandInHost.Reset();
-			PlayerPrefs.DeleteAll();
 			NetworkManager.one = null;
 			GameView.one = null;
 			PrefManager.one = null;
@@ -38,8 +41,10 @@ namespace GemRush.Tests {
 
 		public void Dispose() {
 			StandInHost.Reset();
-			PlayerPrefs.DeleteAll();
 			server.Stop();
+			Environment.SetEnvironmentVariable("GEMRUSH_SERVER_URL", null);
+			Environment.SetEnvironmentVariable("GEMRUSH_DATA_DIR", null);
+			if (Directory.Exists(dataDir)) Directory.Delete(dataDir, true);
 		}
 
 		sealed class Player {
