@@ -186,7 +186,7 @@ namespace Calvabex.GemRushServer {
 			if (method == "GET" && seg.Length == 4 && seg[2] == "ach") {
 				var acc = accounts.Find(a => a.id.ToString() == seg[3]);
 				if (acc == null) throw new Refusal("No such user");
-				string data = string.Join("\n", acc.achievements.Select(p => p.Key + ":" + p.Value));
+				string data = new AchSerializer().SerializePairs(acc.achievements);
 				return Ok(new AchievementData(acc.id, data, Stamp(acc.achModified)));
 			}
 			if (method == "POST" && action == "ach/add") {
