@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using Calvabex;
 using UnityEngine;
 using Xunit;
@@ -9,7 +7,7 @@ namespace GemRush.Tests {
     [Collection("Engine")]
     public class AchievementTests {
         const string PointsKey = "Achievements.Default.points";
-        static string Definitions => File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "Achievements.txt"));
+        static string Definitions => GameViewScene.DataFile("Achievements.txt");
 
         public AchievementTests() {
             StandInHost.Reset();

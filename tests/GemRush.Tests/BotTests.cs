@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Calvabex;
 using Calvabex.GemRush;
@@ -13,20 +11,12 @@ namespace GemRush.Tests {
     public class BotTests {
         public BotTests() {
             StandInHost.Reset();
-            var go = new GameObject("Rooms");
-            go.SetActive(false);
-            go.AddComponent<UnityRoomTileLoader>().roomDefinitions =
-                new TextAsset(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "RoomTiles.csv")));
-            go.SetActive(true);
+            RulesBasicsTests.LoadShippedRooms();
         }
 
         static GameState NewGame(GameMode mode, int targetScore, params Gem[] colors) {
             // Seeded draws: a game can stall where no hand pays a door and no room can be used.
-            var gs = new GameState { rand = new SysIRand(new System.Random(targetScore + colors.Length)) };
-            Assert.Equal(OrderLegality.Legal, gs.DoOrder(Order.NewGame(mode, targetScore, colors, (int)GameSetupFlags.SkillModeNormal)));
-            gs.authoritative = true;
-            gs.AutoAdvance();
-            return gs;
+            return GameStateTests.Start(Order.NewGame(mode, targetScore, colors, (int)GameSetupFlags.SkillModeNormal), new List<Order>(), targetScore + colors.Length);
         }
 
         // GameView's bot loop: the current seat's bot thinks, and its orders are applied one by one.

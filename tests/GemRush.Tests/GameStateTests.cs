@@ -12,11 +12,11 @@ namespace GemRush.Tests {
     [Collection("Engine")]
     public class GameStateTests {
         public GameStateTests() {
-            RoomTiles.LoadFromString(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "RoomTiles.csv")));
+            RoomTiles.LoadFromString(GameViewScene.DataFile("RoomTiles.csv"));
         }
 
         // As GameView.StartGame: NewGame and skill orders on a plain state, then authoritative.
-        static GameState Start(Order newGame, List<Order> log, int seed, params Skill[] skills) {
+        internal static GameState Start(Order newGame, List<Order> log, int seed, params Skill[] skills) {
             var gs = new GameState { rand = new SysIRand(new Random(seed)) };
             gs.OnOrderCompleted += log.Add;
             Assert.Equal(OrderLegality.Legal, gs.DoOrder(newGame));

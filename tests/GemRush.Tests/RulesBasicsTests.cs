@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using Calvabex.GemRush;
 using UnityEngine;
@@ -13,11 +11,11 @@ namespace GemRush.Tests {
         }
 
         // The scene's set-up: a loader component given the shipped sheet as its TextAsset.
-        static void LoadShippedRooms() {
+        internal static void LoadShippedRooms() {
             var go = new GameObject("Rooms");
             go.SetActive(false);
             var loader = go.AddComponent<UnityRoomTileLoader>();
-            loader.roomDefinitions = new TextAsset(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "RoomTiles.csv")));
+            loader.roomDefinitions = new TextAsset(GameViewScene.DataFile("RoomTiles.csv"));
             go.SetActive(true);
         }
 

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using Calvabex.GemRush;
 using TMPro;
@@ -12,19 +10,12 @@ namespace GemRush.Tests {
         readonly GameState gs = new GameState();
         readonly Tutorial tutorial;
 
-        static string DataFile(string name) {
-            return File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", name));
-        }
-
         // The scene's Tutorial and room loader, then GameView.StartTutorial's calls.
         public TutorialTests() {
             StandInHost.Reset();
-            var rooms = new GameObject("Rooms");
-            rooms.SetActive(false);
-            rooms.AddComponent<UnityRoomTileLoader>().roomDefinitions = new TextAsset(DataFile("RoomTiles.csv"));
-            rooms.SetActive(true);
+            RulesBasicsTests.LoadShippedRooms();
             tutorial = new GameObject("Tutorial").AddComponent<Tutorial>();
-            tutorial.steps = new TextAsset(DataFile("Tutorial.txt"));
+            tutorial.steps = new TextAsset(GameViewScene.DataFile("Tutorial.txt"));
             tutorial.window = new GameObject("Window").AddComponent<HideActive>();
             tutorial.instruction = new GameObject("Text").AddComponent<TextMeshProUGUI>();
             tutorial.continueButton = new GameObject("Continue");

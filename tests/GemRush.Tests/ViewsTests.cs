@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using Calvabex;
@@ -70,7 +68,7 @@ public class ViewsTests {
 	// run), showing the current player's seat as AllowViewpointChange would.
 	static GameState NewGameView() {
 		StandInHost.Reset();
-		RoomTiles.LoadFromString(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "RoomTiles.csv")));
+		RoomTiles.LoadFromString(GameViewScene.DataFile("RoomTiles.csv"));
 		var gs = new GameState { rand = new SysIRand(new System.Random(4)) };
 		gs.DoOrder(Order.NewGame(GameMode.Rush, new[] { Gem.RawHope, Gem.Permafrost }));
 		gs.authoritative = true;
