@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using Calvabex;
 using Calvabex.GemRush;
 using Calvabex.GemRushServer;
@@ -33,7 +30,7 @@ namespace GemRush.Tests {
 			var go = new GameObject("Achievements");
 			go.SetActive(false);
 			var achs = go.AddComponent<UnityAchievementLoader>();
-			achs.achievementDefinitions = new TextAsset(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "Achievements.txt")));
+			achs.achievementDefinitions = new TextAsset(GameViewScene.DataFile("Achievements.txt"));
 			achs.loaders = typeof(T) == typeof(UnityAchLoader) ? new UnityAchLoader[0] : new UnityAchLoader[] { go.AddComponent<T>() };
 			go.SetActive(true);
 			return achs;
@@ -149,12 +146,7 @@ namespace GemRush.Tests {
 		[Fact]
 		public void AccountProgressIsSentAndLoadedAtLogin() {
 			var server = new StandInServer();
-			var probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			server.Start("http://127.0.0.1:" + port + "/");
-			Environment.SetEnvironmentVariable("GEMRUSH_SERVER_URL", server.Url);
+			OnlineTests.StartOnFreePort(server);
 			try {
 				var request = LoginRequest.CreateWithPass("Erin", Auth.ClientHash("secret"));
 				for (int run = 0; run < 2; ++run) {

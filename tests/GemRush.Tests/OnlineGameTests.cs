@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using Calvabex;
 using Calvabex.GemRush;
 using Calvabex.GemRush.AI;
@@ -31,12 +29,7 @@ namespace GemRush.Tests {
 			NetworkManager.one = null;
 			GameView.one = null;
 			PrefManager.one = null;
-			var probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			server.Start("http://127.0.0.1:" + port + "/");
-			Environment.SetEnvironmentVariable("GEMRUSH_SERVER_URL", server.Url);
+			OnlineTests.StartOnFreePort(server);
 		}
 
 		public void Dispose() {

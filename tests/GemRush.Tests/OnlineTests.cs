@@ -24,6 +24,13 @@ namespace GemRush.Tests {
 		public OnlineTests() {
 			Environment.SetEnvironmentVariable("GEMRUSH_DATA_DIR", dataDir);
 			StandInHost.Reset();
+			StartOnFreePort(server);
+		}
+
+		/// <summary>
+		/// Starts the server on a free loopback port and points the game's requests at it.
+		/// </summary>
+		internal static void StartOnFreePort(StandInServer server) {
 			var probe = new TcpListener(IPAddress.Loopback, 0);
 			probe.Start();
 			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
