@@ -208,7 +208,10 @@ public sealed class GameViewScene {
 		gv.gameClockHideable = Hider(r, "Clock");
 		gv.replayOverlay = Hider(r, "Replay");
 		gv.replayPausedDisplay = Hider(r, "ReplayPaused");
+		gv.replayTurnDisplay = Text(r);
+		gv.replayMoveDisplay = Text(r);
 		gv.pauseMenu = Add<PauseMenu>(r);
+		gv.pauseMenu.hideOnStart = true;
 
 		var construction = gv.constructionPanel = Panel<ConstructionPanel>(r);
 		var gem = construction.gemTemplate = Make("Gem", prefabs).AddComponent<GemView>();

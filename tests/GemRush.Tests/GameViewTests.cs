@@ -102,9 +102,9 @@ public class GameViewTests {
 			+ " | " + gs.gemDraw.Count + " " + string.Join(",", gs.gemDiscard.Select(c => c.id)) + " " + gs.gemBurned.Count;
 	}
 
-	static void StartRush(GameViewScene scene, int seats) {
+	static void StartRush(GameViewScene scene, int seats, int target = 3) {
 		var gems = new[] { Gem.Electrum, Gem.Soulstone, Gem.FireRuby }.Take(seats);
-		scene.view.StartGame(Order.NewGame(GameMode.Rush, 3, gems, (int)GameSetupFlags.SkillModeNormal), Humans(seats));
+		scene.view.StartGame(Order.NewGame(GameMode.Rush, target, gems, (int)GameSetupFlags.SkillModeNormal), Humans(seats));
 	}
 
 	[Fact]
@@ -136,6 +136,101 @@ public class GameViewTests {
 		Assert.Equal(75, scene.State.gemBurned.Count);
 		StandInHost.Frame();
 		Assert.True(scene.view.winCrisisPanel.Open);
+		AssertViewsMatch(scene);
+	}
+
+	[Fact]
+	public void AnOfflineGameIsSavedAndResumedFromTheMainMenu() {
+		var scene = new GameViewScene();
+		StartRush(scene, 2, 25);
+		Play(scene, 3, 4);
+		// The autosave, three seconds after the last order.
+		for (int i = 0; i < 40; i++) StandInHost.Frame(0.1f);
+		string saved = Snapshot(scene.State);
+
+		var resumed = new GameViewScene(scene.dataDir);
+		Assert.True(resumed.view.IsLocalSaveDataAvailable());
+		resumed.mainMenu.ContinueOfflineGame();
+		Assert.False(resumed.mainMenu.gameObject.activeSelf);
+		Assert.Equal(saved, Snapshot(resumed.State));
+		Assert.True(resumed.State.authoritative);
+		// The game goes on from there.
+		Play(resumed, 3, 6);
+		AssertViewsMatch(resumed);
+	}
+
+	[Fact]
+	public void TheReplayStepsThroughTheGameAndEndsWhereTheGameIs() {
+		var scene = new GameViewScene();
+		GameView gv = scene.view;
+		StartRush(scene, 2, 25);
+		Play(scene, 4, 3);
+		GameState gs = scene.State;
+		string live = Snapshot(gs);
+		int turns = gs.turnNum + 1;
+
+		gv.SetReplayMode(true);
+		Assert.False(gv.replayOverlay.Hidden);
+		Assert.False(gv.ClientHasControl);
+		gv.ReplayJumpToStart();
+		Assert.Equal(0, gs.turnNum);
+		Assert.Single(gs.map);
+		Assert.Equal("Turn 1/" + turns, gv.replayTurnDisplay.text);
+		Assert.Equal("Move 1/", gv.replayMoveDisplay.text.Substring(0, 7));
+		gv.ReplayNextTurn();
+		Assert.Equal(1, gs.turnNum);
+		gv.ReplayNextMove();
+		gv.ReplayPrevMove();
+		gv.ReplayPrevTurn();
+		Assert.Equal(0, gs.turnNum);
+		gv.ReplayNextTurn();
+		gv.ReplayNextTurn();
+		AssertViewsMatch(scene);
+		// Unpaused, it plays on by itself and stops at the last order.
+		gv.SetReplayPaused(false);
+		Assert.True(StandInHost.RunUntil(() => gv.replayOverlay.Hidden, 300f));
+		Assert.Equal(live, Snapshot(gs));
+		Play(scene, 4, turns + 1);
+		AssertViewsMatch(scene);
+	}
+
+	[Fact]
+	public void TheTutorialIsPlayedFromTheMainMenuThroughTheBoard() {
+		var scene = new GameViewScene();
+		GameView gv = scene.view;
+		Tutorial tutorial = scene.tutorial;
+		scene.mainMenu.PlayTutorial();
+		GameState gs = scene.State;
+		while (!tutorial.TutorialIsOver()) {
+			if (!gv.ClientHasControl) {
+				gv.AllowViewpointChange();
+				gv.AllowViewpointChange();
+			}
+			Order step = tutorial.requiredOrders[tutorial.currentStep];
+			// Another order, legal in the game, is refused and changes nothing.
+			Order other = step.type != OrderType.AdvanceTutorial ? new Order(OrderType.AdvanceTutorial)
+				: new[] { Order.DefaultAction, Order.UseRoom, Order.BuildInDir(Direction.North) }.FirstOrDefault(o => gs.CanDoOrder(o) == OrderLegality.Legal);
+			if (other != null) {
+				string before = Snapshot(gs);
+				int current = tutorial.currentStep;
+				Assert.Equal(OrderLegality.WrongPhase, gv.TryOrder(other));
+				Assert.Equal(step.type == OrderType.AdvanceTutorial ? "Click \"Continue\" to proceed" : "Follow the tutorial instructions", scene.Message);
+				Assert.Equal(before, Snapshot(gs));
+				Assert.Equal(current, tutorial.currentStep);
+			}
+			if (step.type == OrderType.AdvanceTutorial) {
+				Assert.True(tutorial.continueButton.activeSelf);
+				tutorial.Continue();
+			} else {
+				Assert.Equal(OrderLegality.Legal, gv.TryOrder(new Order(step.type, step.args.ToArray())));
+			}
+			StandInHost.Frame();
+		}
+		Assert.Equal(new[] { 2, 1 }, gs.players.Select(p => p.score));
+		Assert.True(tutorial.window.Hidden);
+		// Tutorials are never saved.
+		for (int i = 0; i < 40; i++) StandInHost.Frame(0.1f);
+		Assert.False(File.Exists(Path.Combine(scene.dataDir, "localSave.dat")));
 		AssertViewsMatch(scene);
 	}
 }
