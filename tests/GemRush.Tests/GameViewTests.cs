@@ -199,6 +199,12 @@ public class GameViewTests {
 		var scene = new GameViewScene();
 		GameView gv = scene.view;
 		Tutorial tutorial = scene.tutorial;
+		var achObject = new GameObject("Achievements");
+		achObject.SetActive(false);
+		var achs = achObject.AddComponent<UnityAchievementLoader>();
+		achs.achievementDefinitions = new TextAsset(GameViewScene.DataFile("Achievements.txt"));
+		achObject.SetActive(true);
+		gv.achievementRef = achs;
 		scene.mainMenu.PlayTutorial();
 		GameState gs = scene.State;
 		while (!tutorial.TutorialIsOver()) {
@@ -228,6 +234,11 @@ public class GameViewTests {
 		}
 		Assert.Equal(new[] { 2, 1 }, gs.players.Select(p => p.score));
 		Assert.True(tutorial.window.Hidden);
+		// No achievement counts the tutorial's points; once it is over, the game goes on and they count.
+		Assert.Equal(0, achs.achMgr["points"].Progress);
+		Play(scene, 5, gs.turnNum + 20);
+		Assert.True(gs.players.Sum(p => p.score) > 3);
+		Assert.Equal(gs.players.Sum(p => p.score) - 3, achs.achMgr["points"].Progress);
 		// Tutorials are never saved.
 		for (int i = 0; i < 40; i++) StandInHost.Frame(0.1f);
 		Assert.False(File.Exists(Path.Combine(scene.dataDir, "localSave.dat")));
