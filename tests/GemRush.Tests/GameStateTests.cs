@@ -28,7 +28,7 @@ namespace GemRush.Tests {
             return gs;
         }
 
-        static IEnumerable<int[]> Subsets(IList<int> ids) {
+        internal static IEnumerable<int[]> Subsets(IList<int> ids) {
             if (ids.Count > 8) return Enumerable.Range(0, ids.Count + 1).Select(k => ids.Take(k).ToArray());
             return Enumerable.Range(0, 1 << ids.Count).Select(m => ids.Where((id, i) => (m & (1 << i)) != 0).ToArray());
         }
@@ -59,7 +59,7 @@ namespace GemRush.Tests {
             }
         }
 
-        static string Snapshot(GameState gs) {
+        internal static string Snapshot(GameState gs) {
             return string.Join(" | ", gs.players.Select(p => p.score + " " + p.skill + " " + p.Loc + " [" + string.Join(",", p.hand.Select(c => c.id)) + "]"))
                 + " | " + string.Join(" ", gs.map.OrderBy(kvp => kvp.Key.x).ThenBy(kvp => kvp.Key.y).Select(kvp => kvp.Key + "=" + kvp.Value.Tile.id + "/" + kvp.Value.tileRotation))
                 + " | " + gs.currentPlayerNum + " " + gs.turnNum + " " + gs.Phase + " " + gs.subseq?.drawType + " " + gs.subseqPhase + " " + gs.tentativeMove + " " + gs.movesRemaining

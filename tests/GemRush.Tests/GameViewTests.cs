@@ -6,16 +6,12 @@ using Calvabex;
 using Calvabex.GemRush;
 using UnityEngine;
 using Xunit;
+using static GemRush.Tests.GameStateTests;
 
 // GameView's jobs in the game board's scene: hotseat games played by the orders TryOrder sends, the local
 // save and its resume, the replay, and the tutorial.
 [Collection("Engine")]
 public class GameViewTests {
-	static IEnumerable<int[]> Subsets(IList<int> ids) {
-		if (ids.Count > 8) return Enumerable.Range(0, ids.Count + 1).Select(k => ids.Take(k).ToArray());
-		return Enumerable.Range(0, 1 << ids.Count).Select(m => ids.Where((id, i) => (m & (1 << i)) != 0).ToArray());
-	}
-
 	// Whether the hand pays for the door this Build order opens (tried on a copy of the game).
 	static bool Payable(GameState gs, Order build) {
 		GameState copy = gs.Copy();
@@ -93,13 +89,6 @@ public class GameViewTests {
 			Assert.Equal(gs.players[dwarf.playerNum].hand.Select(c => c.id).OrderBy(id => id), dwarf.hand.Cards().Select(c => c.id).OrderBy(id => id));
 		}
 		Assert.Equal("", scene.errors.ToString());
-	}
-
-	static string Snapshot(GameState gs) {
-		return string.Join(" | ", gs.players.Select(p => p.score + " " + p.skill + " " + p.Loc + " [" + string.Join(",", p.hand.Select(c => c.id)) + "]"))
-			+ " | " + string.Join(" ", gs.map.OrderBy(kvp => kvp.Key.x).ThenBy(kvp => kvp.Key.y).Select(kvp => kvp.Key + "=" + kvp.Value.Tile.id + "/" + kvp.Value.tileRotation))
-			+ " | " + gs.currentPlayerNum + " " + gs.turnNum + " " + gs.Phase + " " + gs.subseq?.drawType + " " + gs.subseqPhase + " " + gs.tentativeMove + " " + gs.movesRemaining
-			+ " | " + gs.gemDraw.Count + " " + string.Join(",", gs.gemDiscard.Select(c => c.id)) + " " + gs.gemBurned.Count;
 	}
 
 	static void StartRush(GameViewScene scene, int seats, int target = 3) {
