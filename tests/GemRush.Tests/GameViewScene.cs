@@ -148,7 +148,8 @@ public sealed class GameViewScene {
 		Transform prefabs = Make("Prefabs", r, false).transform;
 
 		Add<UnityRoomTileLoader>(r).roomDefinitions = new TextAsset(DataFile("RoomTiles.csv"));
-		var prefs = Add<PrefManager>(r);
+		var prefs = Add<GemRushPrefManager>(r);
+		prefs.speedPref = new GemRushPrefManager.SpeedPref { name = "Game.Speed", defaultValue = GameSpeed.Hr24 };
 		prefs.floatPrefs = new List<FloatPref> { new FloatPref { name = "ReplayInterval", defaultValue = 0.5f } };
 		prefs.boolPrefs = new List<BoolPref> { new BoolPref { name = "ReplayOnLoad" }, new BoolPref { name = "UI.Enlarge" } };
 		var gems = Add<GemCatalog>(r);
@@ -206,6 +207,7 @@ public sealed class GameViewScene {
 		gv.burnArea = Make("BurnArea", r);
 		gv.skillUseIndicator = Hider(r, "SkillUse");
 		gv.gameClockHideable = Hider(r, "Clock");
+		gv.gameClock = Add<Clock>(gv.gameClockHideable.transform);
 		gv.replayOverlay = Hider(r, "Replay");
 		gv.replayPausedDisplay = Hider(r, "ReplayPaused");
 		gv.replayTurnDisplay = Text(r);

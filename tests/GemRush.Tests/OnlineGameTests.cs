@@ -73,9 +73,6 @@ namespace GemRush.Tests {
 				p.menu = scene.mainMenu;
 				p.chat = p.nm.chatBox;
 				p.root = p.nm.gameObject;
-				var clock = scene.view.gameClock = Add<Clock>(scene.view.transform);
-				clock.showOnExpire = new List<Hideable>();
-				PrefManager.one.allPrefs.Add("Game.Speed", new GemRushPrefManager.SpeedPref { name = "Game.Speed" });
 			} else {
 				p.root = new GameObject(name);
 				p.root.SetActive(false);
