@@ -149,6 +149,20 @@ public class GameViewTests {
 	}
 
 	[Fact]
+	public void ASaveWithAnIllegalOrderIsRefusedAndTheMenuStays() {
+		var scene = new GameViewScene();
+		var save = new GemRushSave { controlTypes = Humans(2).ToList(), orders = new List<Order> { Order.NewGame(GameMode.Rush, new[] { Gem.Electrum, Gem.Soulstone }), Order.DefaultAction } };
+		using (var file = File.Create(Path.Combine(scene.dataDir, "localSave.dat"))) {
+			new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(file, save);
+		}
+		var resumed = new GameViewScene(scene.dataDir);
+		resumed.mainMenu.ContinueOfflineGame();
+		Assert.Equal("Save data is corrupt", resumed.Message);
+		Assert.True(resumed.mainMenu.gameObject.activeSelf);
+		Assert.Null(resumed.State);
+	}
+
+	[Fact]
 	public void TheReplayStepsThroughTheGameAndEndsWhereTheGameIs() {
 		var scene = new GameViewScene();
 		GameView gv = scene.view;
