@@ -33,8 +33,8 @@ namespace GemRush.Tests {
             return Enumerable.Range(0, 1 << ids.Count).Select(m => ids.Where((id, i) => (m & (1 << i)) != 0).ToArray());
         }
 
-        // A player that picks legal orders, mostly the first in this list (pay, keep, build).
-        static Order Pick(GameState gs, Random rnd) {
+        // The legal orders among these, in this order (pay, keep, build...).
+        internal static List<Order> LegalOrders(GameState gs) {
             var cands = new List<Order>();
             cands.AddRange(Enumerable.Range(0, 4).Select(Order.RotateTile));
             cands.AddRange(Subsets(gs.CurrentPlayer.hand.Select(c => c.id).ToList()).Select(s => new Order(OrderType.ChooseCard, s)));
@@ -48,6 +48,12 @@ namespace GemRush.Tests {
             cands.AddRange(new[] { new Order(OrderType.Confirm), new Order(OrderType.Cancel), Order.DefaultAction });
             var legal = cands.Where(o => gs.CanDoOrder(o) == OrderLegality.Legal).ToList();
             Assert.NotEmpty(legal);
+            return legal;
+        }
+
+        // A player that picks legal orders, mostly the first.
+        static Order Pick(GameState gs, Random rnd) {
+            var legal = LegalOrders(gs);
             return rnd.NextDouble() < 0.6 ? legal[0] : legal[rnd.Next(legal.Count)];
         }
 

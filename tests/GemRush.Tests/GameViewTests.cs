@@ -22,19 +22,7 @@ public class GameViewTests {
 	// The seat at the board picks a legal order: mostly a door its hand pays for, else the room's ability,
 	// else the first of these (pay, keep, rotate), now and then ending its move or anything legal.
 	static Order Pick(GameState gs, System.Random rnd) {
-		var cands = new List<Order>();
-		cands.AddRange(Enumerable.Range(0, 4).Select(Order.RotateTile));
-		cands.AddRange(Subsets(gs.CurrentPlayer.hand.Select(c => c.id).ToList()).Select(s => new Order(OrderType.ChooseCard, s)));
-		cands.AddRange(Subsets(gs.gemFound.Select(c => c.id).ToList()).Select(s => new Order(OrderType.ChooseCard, s)));
-		cands.Add(new Order(OrderType.ChooseCard, gs.tilesFound.Select(t => t.id)));
-		cands.AddRange(Gems.All.SelectMany(g => new[] { new Order(OrderType.NameGems, (int)g), new Order(OrderType.NameGems, (int)g, ((int)g + 1) % 11) }));
-		cands.AddRange(EnumUtil.GetValues<Direction>().Select(Order.BuildInDir));
-		cands.Add(Order.UseRoom);
-		cands.AddRange(gs.map.Select(kvp => kvp.Key).Concat(gs.map.AllBuildSites()).Select(Order.ToLoc));
-		cands.AddRange(gs.players.Select(p => new Order(OrderType.ChoosePlayer, p.playerNum)));
-		cands.AddRange(new[] { new Order(OrderType.Confirm), new Order(OrderType.Cancel), Order.DefaultAction });
-		var legal = cands.Where(o => gs.CanDoOrder(o) == OrderLegality.Legal).ToList();
-		Assert.NotEmpty(legal);
+		var legal = LegalOrders(gs);
 		double roll = rnd.NextDouble();
 		Order build = legal.FirstOrDefault(o => o.type == OrderType.Build && Payable(gs, o));
 		if (build != null && roll < 0.8) return build;
