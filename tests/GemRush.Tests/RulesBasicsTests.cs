@@ -113,5 +113,17 @@ namespace GemRush.Tests {
             player.skill = Skill.None;
             Assert.Equal(1, new GemGroup(cards, gs, player).MissingGemsWhenPayingFor(cost, player));
         }
+
+        [Fact]
+        public void TransmutationConvertsOnlyGemsThatAreThere() {
+            var player = new Player(Gem.FireRuby, 0);
+            player.skill = Skill.Transmutation;
+            // Spare Diamonds make no Orichalcum, which would score as extras.
+            Assert.Equal(0, new GemGroup(Gem.FireRuby, Gem.Diamond, Gem.Diamond).TryPayFor(new GemGroup(Gem.FireRuby), player, false, out GemGroup leftovers));
+            Assert.Equal(0, leftovers[Gem.Orichalcum]);
+            // A missing Warpstone is missing once, and leaves none spare.
+            Assert.Equal(1, new GemGroup(Gem.FireRuby).TryPayFor(new GemGroup(Gem.FireRuby, Gem.Warpstone), player, false, out leftovers));
+            Assert.True(leftovers[Gem.Warpstone] < 1);
+        }
     }
 }

@@ -175,8 +175,8 @@ namespace Calvabex.GemRush {
 					leftEcho %= 2;
 					{
 						// Keeps at least one Warpstone back. With leftWarp 5, (5-1)/2 = 2 converts
-						// 4, leaving 1. With leftWarp 0 or 1 this is 0.
-						int amountUsed = (leftWarp - 1) / 2;
+						// 4, leaving 1. With leftWarp 1 or less (short of Warpstone) this is 0.
+						int amountUsed = Math.Max(0, (leftWarp - 1) / 2);
 						leftWarp -= amountUsed * 2;
 						leftDia += amountUsed;
 						// Spends the last pair of Warpstones only if Diamonds are still short and
@@ -188,7 +188,7 @@ namespace Calvabex.GemRush {
 
 						// Orichalcum converts only as much as covers the Diamond deficit. -leftDia
 						// is zero or negative when there is no deficit, so nothing converts then.
-						amountUsed = Math.Min(leftOri / 2, -leftDia);
+						amountUsed = Math.Max(0, Math.Min(leftOri / 2, -leftDia));
 						leftOri -= amountUsed * 2;
 						leftDia += amountUsed;
 					}
