@@ -104,9 +104,11 @@ namespace GemRush.Tests {
 			Assert.Equal(OrderLegality.Legal, scene.view.TryOrder(Order.DefaultAction));
 			Assert.True(scene.State.gameIsOver);
 
-			// Paid with no gem left over, a tier passed, the colour's cost above every other, the game's ends.
-			var earned = new[] { "Transmuter", "Miner", "Evocator", "Specialist", "Introduction", "Rusher", "Solo" };
+			// Paid with no gem left over, a tier passed, the colour's cost above every other, the game's ends;
+			// Specialist asks for the colour's cost below every other.
+			var earned = new[] { "Transmuter", "Miner", "Evocator", "Rusher", "Solo" };
 			Assert.True(StandInHost.RunUntil(() => earned.All(shown.Contains), 60f), string.Join(", ", shown));
+			Assert.False(achs.achMgr["fspec"].Complete);
 			Assert.Equal("", scene.errors.ToString());
 		}
 

@@ -2193,14 +2193,14 @@ namespace Calvabex.GemRush {
                     bool special = true;
                     bool evocOne = true;
                     // evocOne means the color gem cost is strictly the highest, and special means
-                    // it is strictly above every other standard gem. With cost 5 against 4 and 3,
-                    // both are true. A tie at 5 clears both.
+                    // it is strictly below every other standard gem. With cost 5 against 4 and 3,
+                    // only evocOne is true. A tie at 5 clears both.
                     foreach (Gem gem in Gems.Standard) {
                         if (gem != player.colorGem) {
                             if (player.combinedDoorCost[gem] >= specialGemCost) {
                                 evocOne = false;
                             }
-                            if (player.combinedDoorCost[gem] >= specialGemCost) {
+                            if (player.combinedDoorCost[gem] <= specialGemCost) {
                                 special = false;
                             }
                         }
