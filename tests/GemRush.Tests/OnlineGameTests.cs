@@ -18,26 +18,11 @@ namespace GemRush.Tests {
 	/// once a game starts) on the engine stand-in, against the stand-in server on a loopback port.
 	/// </summary>
 	[Collection("Engine")]
-	public class OnlineGameTests : IDisposable {
-		readonly StandInServer server = new StandInServer();
-		// Saved logins go to a folder of their own, not the player's (a GameViewScene picks its own).
-		readonly string dataDir = Path.Combine(Path.GetTempPath(), "gemrush-games-" + Guid.NewGuid().ToString("N"));
-
+	public class OnlineGameTests : ServerTestBase {
 		public OnlineGameTests() {
-			Environment.SetEnvironmentVariable("GEMRUSH_DATA_DIR", dataDir);
-			StandInHost.Reset();
 			NetworkManager.one = null;
 			GameView.one = null;
 			PrefManager.one = null;
-			OnlineTests.StartOnFreePort(server);
-		}
-
-		public void Dispose() {
-			StandInHost.Reset();
-			server.Stop();
-			Environment.SetEnvironmentVariable("GEMRUSH_SERVER_URL", null);
-			Environment.SetEnvironmentVariable("GEMRUSH_DATA_DIR", null);
-			if (Directory.Exists(dataDir)) Directory.Delete(dataDir, true);
 		}
 
 		sealed class Player {

@@ -15,17 +15,31 @@ namespace GemRush.Tests {
 	/// <summary>
 	/// NetworkManager on the engine stand-in, against the stand-in server on a loopback port.
 	/// </summary>
-	[Collection("Engine")]
-	public class OnlineTests : IDisposable {
-		readonly StandInServer server = new StandInServer();
-		// Saved logins go to a folder of their own, not the player's.
+	/// <summary>
+	/// The stand-in server on a free loopback port for each test; saved logins go to a folder of their own,
+	/// not the player's.
+	/// </summary>
+	public abstract class ServerTestBase : IDisposable {
+		protected readonly StandInServer server = new StandInServer();
 		readonly string dataDir = Path.Combine(Path.GetTempPath(), "gemrush-online-" + Guid.NewGuid().ToString("N"));
 
-		public OnlineTests() {
+		protected ServerTestBase() {
 			Environment.SetEnvironmentVariable("GEMRUSH_DATA_DIR", dataDir);
 			StandInHost.Reset();
-			StartOnFreePort(server);
+			OnlineTests.StartOnFreePort(server);
 		}
+
+		public void Dispose() {
+			StandInHost.Reset();
+			server.Stop();
+			Environment.SetEnvironmentVariable("GEMRUSH_SERVER_URL", null);
+			Environment.SetEnvironmentVariable("GEMRUSH_DATA_DIR", null);
+			if (Directory.Exists(dataDir)) Directory.Delete(dataDir, true);
+		}
+	}
+
+	[Collection("Engine")]
+	public class OnlineTests : ServerTestBase {
 
 		/// <summary>
 		/// Starts the server on a free loopback port and points the game's requests at it.
@@ -37,14 +51,6 @@ namespace GemRush.Tests {
 			probe.Stop();
 			server.Start("http://127.0.0.1:" + port + "/");
 			Environment.SetEnvironmentVariable("GEMRUSH_SERVER_URL", server.Url);
-		}
-
-		public void Dispose() {
-			StandInHost.Reset();
-			server.Stop();
-			Environment.SetEnvironmentVariable("GEMRUSH_SERVER_URL", null);
-			Environment.SetEnvironmentVariable("GEMRUSH_DATA_DIR", null);
-			Directory.Delete(dataDir, true);
 		}
 
 		static NetworkManager Start() {
