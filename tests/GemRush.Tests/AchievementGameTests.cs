@@ -85,21 +85,21 @@ namespace GemRush.Tests {
 			StandInHost.Frame();
 
 			// A one-seat Rush game to 1 point, started until its first room has a door costing only the
-			// seat's colour (Fire Ruby); the seat holds just the cards that pay it.
+			// seat's colour (Soulstone); the seat holds just the cards that pay it.
 			Door door = null;
 			for (int tries = 0; door == null; ++tries) {
 				Assert.True(tries < 50);
-				scene.view.StartGame(Order.NewGame(GameMode.Rush, 1, new[] { Gem.FireRuby }, (int)GameSetupFlags.SkillModeNone), new[] { PlayerControlType.LocalHuman });
-				door = EnumUtil.GetValues<Direction>().Select(scene.State.TentativeRoom.GetDoor).FirstOrDefault(d => d != null && d.cost.All(g => g == Gem.FireRuby));
+				scene.view.StartGame(Order.NewGame(GameMode.Rush, 1, new[] { Gem.Soulstone }, (int)GameSetupFlags.SkillModeNone), new[] { PlayerControlType.LocalHuman });
+				door = EnumUtil.GetValues<Direction>().Select(scene.State.TentativeRoom.GetDoor).FirstOrDefault(d => d != null && d.cost.All(g => g == Gem.Soulstone));
 			}
 			Player player = scene.State.CurrentPlayer;
-			var rubies = Cards.deck.Where(c => c.gems.SequenceEqual(new[] { Gem.FireRuby })).Take(door.cost.Count).ToList();
+			var soulstones = Cards.deck.Where(c => c.gems.SequenceEqual(new[] { Gem.Soulstone })).Take(door.cost.Count).ToList();
 			scene.State.gemDraw.AddRange(player.hand);
-			scene.State.gemDraw.RemoveAll(rubies.Contains);
+			scene.State.gemDraw.RemoveAll(soulstones.Contains);
 			player.hand.Clear();
-			player.hand.AddRange(rubies);
+			player.hand.AddRange(soulstones);
 			Assert.Equal(OrderLegality.Legal, scene.view.TryOrder(Order.BuildInDir(door.direction)));
-			Assert.Equal(OrderLegality.Legal, scene.view.TryOrder(new Order(OrderType.ChooseCard, rubies.Select(c => c.id))));
+			Assert.Equal(OrderLegality.Legal, scene.view.TryOrder(new Order(OrderType.ChooseCard, soulstones.Select(c => c.id))));
 			Assert.Equal(OrderLegality.Legal, scene.view.TryOrder(Order.RotateTile(Enumerable.Range(0, 4).First(r => scene.State.CanDoOrder(Order.RotateTile(r)) == OrderLegality.Legal))));
 			Assert.Equal(OrderLegality.Legal, scene.view.TryOrder(Order.DefaultAction));
 			Assert.True(scene.State.gameIsOver);

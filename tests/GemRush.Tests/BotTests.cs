@@ -15,7 +15,6 @@ namespace GemRush.Tests {
         }
 
         static GameState NewGame(GameMode mode, int targetScore, params Gem[] colors) {
-            // Seeded draws: a game can stall where no hand pays a door and no room can be used.
             return GameStateTests.Start(Order.NewGame(mode, targetScore, colors, (int)GameSetupFlags.SkillModeNormal), new List<Order>(), targetScore + colors.Length);
         }
 

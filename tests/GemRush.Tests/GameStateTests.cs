@@ -51,10 +51,24 @@ namespace GemRush.Tests {
             return legal;
         }
 
-        // A player that picks legal orders, mostly the first.
-        static Order Pick(GameState gs, Random rnd) {
+        // Whether the hand pays for the door this Build order opens (tried on a copy of the game).
+        static bool Payable(GameState gs, Order build) {
+            GameState copy = gs.Copy();
+            return copy.DoOrder(build) == OrderLegality.Legal
+                && Subsets(copy.CurrentPlayer.hand.Select(c => c.id).ToList()).Any(ids => copy.CanDoOrder(new Order(OrderType.ChooseCard, ids)) == OrderLegality.Legal);
+        }
+
+        // A player that picks a legal order: mostly a door its hand pays for, else the room's ability, else
+        // the first of these (pay, keep, rotate), now and then ending its move or anything legal.
+        internal static Order Pick(GameState gs, Random rnd) {
             var legal = LegalOrders(gs);
-            return rnd.NextDouble() < 0.6 ? legal[0] : legal[rnd.Next(legal.Count)];
+            double roll = rnd.NextDouble();
+            Order build = legal.FirstOrDefault(o => o.type == OrderType.Build && Payable(gs, o));
+            if (build != null && roll < 0.8) return build;
+            if (roll < 0.1 && legal.Contains(Order.DefaultAction)) return Order.DefaultAction;
+            if (roll < 0.6 && legal.Contains(Order.UseRoom)) return Order.UseRoom;
+            legal.RemoveAll(o => o.type == OrderType.Build && o != build);
+            return roll < 0.8 ? legal[0] : legal[rnd.Next(legal.Count)];
         }
 
         static void PlayOrders(GameState gs, int seed, int maxOrders) {
@@ -167,6 +181,16 @@ namespace GemRush.Tests {
         }
 
         [Fact]
+        public void TheStartRoomIsThePlainDrawOnTopOfTheStack() {
+            var starts = new HashSet<string>();
+            for (int seed = 0; seed < 100; seed++) {
+                GameState gs = Start(Order.NewGame(GameMode.Rush, new[] { Gem.Electrum, Gem.Soulstone }), new List<Order>(), seed);
+                starts.Add(gs.map.Single().Value.Tile.name);
+            }
+            Assert.Equal(new[] { "Dark Pit", "Mine Shaft", "Workshop" }, starts.OrderBy(n => n));
+        }
+
+        [Fact]
         public void DoorIsPaidWithItsGemsAndAWarpstoneBeyondTheMovesLeft() {
             var log = new List<Order>();
             GameState gs = Start(Order.NewGame(GameMode.Rush, new[] { Gem.Electrum, Gem.Soulstone }, (int)GameSetupFlags.SkillModeNone), log, 5);
@@ -192,6 +216,10 @@ namespace GemRush.Tests {
             Assert.Equal(door.points, player.score);
             Assert.Empty(player.hand);
             Assert.Equal(TurnPhase.Enter, gs.Phase);
+            // The drawn room waits for its rotation: keeping no card doesn't skip its placement.
+            string waiting = Snapshot(gs);
+            Assert.Equal(OrderLegality.SubsequenceType, gs.DoOrder(new Order(OrderType.ChooseCard)));
+            Assert.Equal(waiting, Snapshot(gs));
             int rotation = Enumerable.Range(0, 4).First(r => gs.CanDoOrder(Order.RotateTile(r)) == OrderLegality.Legal);
             Assert.Equal(OrderLegality.Legal, gs.DoOrder(Order.RotateTile(rotation)));
             Assert.Equal(TurnPhase.Move, gs.Phase);

@@ -12,34 +12,15 @@ using static GemRush.Tests.GameStateTests;
 // save and its resume, the replay, and the tutorial.
 [Collection("Engine")]
 public class GameViewTests {
-	// Whether the hand pays for the door this Build order opens (tried on a copy of the game).
-	static bool Payable(GameState gs, Order build) {
-		GameState copy = gs.Copy();
-		return copy.DoOrder(build) == OrderLegality.Legal
-			&& Subsets(copy.CurrentPlayer.hand.Select(c => c.id).ToList()).Any(ids => copy.CanDoOrder(new Order(OrderType.ChooseCard, ids)) == OrderLegality.Legal);
-	}
-
-	// The seat at the board picks a legal order: mostly a door its hand pays for, else the room's ability,
-	// else the first of these (pay, keep, rotate), now and then ending its move or anything legal.
-	static Order Pick(GameState gs, System.Random rnd) {
-		var legal = LegalOrders(gs);
-		double roll = rnd.NextDouble();
-		Order build = legal.FirstOrDefault(o => o.type == OrderType.Build && Payable(gs, o));
-		if (build != null && roll < 0.8) return build;
-		if (roll < 0.1 && legal.Contains(Order.DefaultAction)) return Order.DefaultAction;
-		if (roll < 0.6 && legal.Contains(Order.UseRoom)) return Order.UseRoom;
-		legal.RemoveAll(o => o.type == OrderType.Build && o != build);
-		return roll < 0.8 ? legal[0] : legal[rnd.Next(legal.Count)];
-	}
-
-	// Hotseat play until the game ends or has run maxTurns: in Rush the switch button hides the last seat's
+	// Hotseat play until the game ends or has run maxTurns (failing past 40 orders a turn): in Rush the switch button hides the last seat's
 	// hand and the switch panel then shows the seat whose turn it is; that seat sends its order, or in
 	// Crisis burns from the deck with the burn button.
 	static void Play(GameViewScene scene, int seed, int maxTurns) {
 		var rnd = new System.Random(seed);
 		GameView gv = scene.view;
 		GameState gs = scene.State;
-		while (!gs.gameIsOver && gs.turnNum <= maxTurns) {
+		for (int orders = 0; !gs.gameIsOver && gs.turnNum <= maxTurns; orders++) {
+			Assert.True(orders < 40 * maxTurns, "the game doesn't go on");
 			if (!gv.ClientHasControl) {
 				Assert.True(gv.viewpointSwitchButton.activeSelf);
 				gv.AllowViewpointChange();
@@ -87,13 +68,9 @@ public class GameViewTests {
 	[Fact]
 	public void AHotseatRushGameIsPlayedToItsEndOnTheBoard() {
 		var scene = new GameViewScene();
-		// A start room that draws no cards, with hands that pay for none of its doors, can stall a game:
-		// the seats then start a new one from the lobby.
-		for (int game = 0; scene.State == null || !scene.State.gameIsOver; game++) {
-			Assert.True(game < 4);
-			StartRush(scene, 3);
-			Play(scene, game, 90);
-		}
+		StartRush(scene, 3);
+		Play(scene, 0, 90);
+		Assert.True(scene.State.gameIsOver);
 		Assert.True(scene.State.players.Max(p => p.score) >= 3);
 		Assert.Equal(2, scene.State.currentPlayerNum);
 		StandInHost.Frame();

@@ -373,12 +373,14 @@ namespace Calvabex.GemRush {
         }
 
         /// <summary>
-        /// The start room is the top tile of the shuffled stack that isn't a tunnel, so the
-        /// players can stand in it.
+        /// The start room is the top tile of the shuffled stack whose ability is a plain draw
+        /// (one card or more, no discard, no chained step), so the players can stand in it and
+        /// always have cards to pay a door with.
         /// </summary>
         Order StartingTileDraw() {
             ReshuffleRoomTilesIfNecessary();
-            RoomTile tile = tileStack.LastOrDefault(t => t.tunnel == Tunnel.None) ?? tileStack[tileStack.Count - 1];
+            RoomTile tile = tileStack.LastOrDefault(t => t.ability != null && t.ability.drawType == SubseqType.Simple && t.ability.drawAmount >= 1
+                && t.ability.specialDraw == SpecialDrawAmount.Normal && t.ability.discard == DiscardType.None && t.ability.chain == null) ?? tileStack[tileStack.Count - 1];
             return new Order(OrderType.DrawTile, tile.id);
         }
 

@@ -665,6 +665,7 @@ public class Subsequence{
 
 
     public OrderLegality KeepCards(GameState gs, int[] cardIDs, bool onlyCheckLegality = false) {
+        if (drawType == SubseqType.BuildRoom) { return OrderLegality.SubsequenceType; }
         var expectedPhase = (drawType == SubseqType.ChooseName) ? SubseqPhase.Name : SubseqPhase.Choose;
         if (gs.subseqPhase != expectedPhase) { return OrderLegality.WrongPhase; }
         if (cardIDs.Length != cardIDs.Distinct().Count()) { return OrderLegality.DuplicateChoice; }
