@@ -23,6 +23,9 @@ namespace Calvabex {
         protected List<IAchievement> achievements = new List<IAchievement>();
         protected Dictionary<string, IAchievement> byCode = new Dictionary<string, IAchievement>();
         protected List<IAchLoader> loaders = new List<IAchLoader>();
+        // The loaders the current profile still waits for; once all have answered, the merged
+        // progress is saved to every loader.
+        protected HashSet<IAchLoader> awaitedLoaders = new HashSet<IAchLoader>();
 
         public AchievementManager() {
             DefaultProfile = new AchProfile("Default");
@@ -145,7 +148,8 @@ namespace Calvabex {
         /// <summary>
         /// Makes the profile current and asks every registered loader for its progress, highest
         /// priority first; each answer keeps the higher of the held and loaded values. A different
-        /// profile starts from zero. Loading raises no progress events.
+        /// profile starts from zero. Loading raises no progress events. Once every loader has
+        /// answered or failed, the merged progress goes to every loader's SaveAll.
         /// </summary>
         public void LoadProfile(IAchProfile profile) {
             if (profile.Name != Profile.Name || profile.AccountID != Profile.AccountID) {
@@ -158,6 +162,7 @@ namespace Calvabex {
             if (Count == 0) {
                 return;
             }
+            awaitedLoaders = new HashSet<IAchLoader>(loaders);
             foreach (IAchLoader loader in loaders.OrderByDescending(l => l.Priority).ToList()) {
                 loader.LoadData(profile, UponProfileData, UponProfileDataFailed);
             }
@@ -176,6 +181,7 @@ namespace Calvabex {
             }
             RecheckDerivatives(achievements);
             OnProfileLoaded?.Invoke();
+            UponLoaderAnswered(loader, profile);
         }
 
         /// <summary>
@@ -184,6 +190,20 @@ namespace Calvabex {
         protected virtual void UponProfileDataFailed(IAchLoader loader, IAchProfile profile, string reason) {
             if (!string.IsNullOrEmpty(reason)) {
                 OnError?.Invoke(reason);
+            }
+            UponLoaderAnswered(loader, profile);
+        }
+
+        /// <summary>
+        /// Saving only after the last answer keeps a quick loader's values from overwriting a
+        /// slower loader's higher ones before they are read.
+        /// </summary>
+        protected virtual void UponLoaderAnswered(IAchLoader loader, IAchProfile profile) {
+            if (profile != Profile || !awaitedLoaders.Remove(loader) || awaitedLoaders.Count > 0) {
+                return;
+            }
+            foreach (IAchLoader saver in loaders.OrderByDescending(l => l.Priority).ToList()) {
+                saver.SaveAll(profile, achievements);
             }
         }
 

@@ -25,13 +25,13 @@ namespace GemRush.Tests {
 			PlayerPrefs.DeleteAll();
 		}
 
-		// The scene's achievement object: the shipped definitions, and the loader T when given.
-		static UnityAchievementLoader NewAchievements<T>() where T : UnityAchLoader {
+		// The scene's achievement object: the shipped definitions and loaders of the given types.
+		static UnityAchievementLoader NewAchievements(params Type[] loaderTypes) {
 			var go = new GameObject("Achievements");
 			go.SetActive(false);
 			var achs = go.AddComponent<UnityAchievementLoader>();
 			achs.achievementDefinitions = new TextAsset(GameViewScene.DataFile("Achievements.txt"));
-			achs.loaders = typeof(T) == typeof(UnityAchLoader) ? new UnityAchLoader[0] : new UnityAchLoader[] { go.AddComponent<T>() };
+			achs.loaders = loaderTypes.Select(t => (UnityAchLoader)go.AddComponent(t)).ToArray();
 			go.SetActive(true);
 			return achs;
 		}
@@ -71,7 +71,7 @@ namespace GemRush.Tests {
 			var scene = new GameViewScene();
 			// The profile has 499 of the 500 points Miner, the tier of Prospector, asks for.
 			PlayerPrefs.SetInt("Achievements.Default.points", 499);
-			var achs = NewAchievements<AchLoaderPlayerPrefs>();
+			var achs = NewAchievements(typeof(AchLoaderPlayerPrefs));
 			var toastGo = new GameObject("Toast");
 			toastGo.SetActive(false);
 			var toast = toastGo.AddComponent<AchToastSteamLimiter>().GetComponent<AchToast>();
@@ -114,7 +114,7 @@ namespace GemRush.Tests {
 
 		[Fact]
 		public void ListAndDetailShowProgressTiersAndMembers() {
-			var achs = NewAchievements<UnityAchLoader>();
+			var achs = NewAchievements();
 			AchievementManager achMgr = achs.achMgr;
 			achMgr.NoteProgress("fobla", 3);
 			achMgr.NoteProgress("points", 120);
@@ -153,7 +153,7 @@ namespace GemRush.Tests {
 				var request = LoginRequest.CreateWithPass("Erin", Auth.ClientHash("secret"));
 				for (int run = 0; run < 2; ++run) {
 					StandInHost.Reset();
-					var achs = NewAchievements<GemRushAchLoader>();
+					var achs = NewAchievements(typeof(AchLoaderPlayerPrefs), typeof(GemRushAchLoader));
 					var netGo = new GameObject("Network");
 					netGo.SetActive(false);
 					var net = netGo.AddComponent<NetworkManager>();
@@ -162,22 +162,33 @@ namespace GemRush.Tests {
 					LoginResult result = null;
 					net.Login(request, false, r => result = r, r => throw new Exception(r == null ? "no reply" : r.message));
 					Assert.True(StandInHost.RunUntil(() => result != null));
+					// The account is read until it holds these lines.
+					string stored = null;
+					bool asking = false;
+					Func<bool> serverHolds(params string[] lines) => () => {
+						if (!asking) {
+							asking = true;
+							net.GetAchievements(d => { stored = d.data; asking = false; });
+						}
+						return stored != null && lines.All(stored.Split('\n').Contains);
+					};
+					string key = "Achievements.Q" + result.userID + ".";
 					if (run == 0) {
 						achs.achMgr.NoteProgress("points", 40);
-						// The queued change goes out at the loader's next Update; the account is read until it has it.
-						string stored = null;
-						bool asking = false;
-						Assert.True(StandInHost.RunUntil(() => {
-							if (!asking) {
-								asking = true;
-								net.GetAchievements(d => { stored = d.data; asking = false; });
-							}
-							return stored == "points:40";
-						}));
+						achs.achMgr.NoteProgress("turn1", 2);
+						// The queued changes go out at the loader's next Update.
+						Assert.True(StandInHost.RunUntil(serverHolds("points:40", "turn1:2")));
 						request = LoginRequest.Pass("Erin", Auth.ClientHash("secret"));
+						// This device then has points the server lacks, and lacks its turn1.
+						PlayerPrefs.SetInt(key + "points", 55);
+						PlayerPrefs.SetInt(key + "turn1", 1);
+						PlayerPrefs.Save();
 					} else {
-						Assert.True(StandInHost.RunUntil(() => achs.achMgr["points"].Progress == 40));
+						// Once both have answered, each holds the higher progress of the two.
+						Assert.True(StandInHost.RunUntil(() => achs.achMgr["points"].Progress == 55 && achs.achMgr["turn1"].Progress == 2));
 						Assert.Equal("Q" + result.userID, achs.achMgr.Profile.Name);
+						Assert.True(StandInHost.RunUntil(serverHolds("points:55", "turn1:2")));
+						Assert.Equal(2, PlayerPrefs.GetInt(key + "turn1"));
 					}
 				}
 			} finally {

@@ -13,6 +13,7 @@ namespace Calvabex.GemRush {
 		public float frameTime = 0.05f;
 
 		public void Play(int startFrame = 0) {
+			if (!gameObject.activeInHierarchy) return;
 			StopAllCoroutines();
 			StartCoroutine(DoPlay(startFrame));
 		}
