@@ -60,7 +60,7 @@ namespace GemRush.Tests {
 
         // A player that picks a legal order: mostly a door its hand pays for, else the room's ability, else
         // the first of these (pay, keep, rotate), now and then ending its move or anything legal.
-        internal static Order Pick(GameState gs, Random rnd) {
+        static Order Pick(GameState gs, Random rnd) {
             var legal = LegalOrders(gs);
             double roll = rnd.NextDouble();
             Order build = legal.FirstOrDefault(o => o.type == OrderType.Build && Payable(gs, o));

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using Calvabex;
 using Calvabex.GemRush;
+using Calvabex.GemRush.AI;
 using UnityEngine;
 using Xunit;
 using static GemRush.Tests.GameStateTests;
@@ -12,15 +13,15 @@ using static GemRush.Tests.GameStateTests;
 // save and its resume, the replay, and the tutorial.
 [Collection("Engine")]
 public class GameViewTests {
-	// Hotseat play until the game ends or has run maxTurns (failing past 40 orders a turn): in Rush the switch button hides the last seat's
-	// hand and the switch panel then shows the seat whose turn it is; that seat sends its order, or in
-	// Crisis burns from the deck with the burn button.
+	// Hotseat play until the game ends or has run maxTurns (failing past 20 plans a turn): in Rush the switch button
+	// hides the last seat's hand and the switch panel then shows the seat whose turn it is; that seat sends the
+	// orders a Neophyte bot plans for it, or in Crisis burns from the deck with the burn button.
 	static void Play(GameViewScene scene, int seed, int maxTurns) {
-		var rnd = new System.Random(seed);
+		IBot chooser = BotFactory.CreateBot(BotFactory.NeophyteBotID, new SysIRand(new System.Random(seed)));
 		GameView gv = scene.view;
 		GameState gs = scene.State;
-		for (int orders = 0; !gs.gameIsOver && gs.turnNum <= maxTurns; orders++) {
-			Assert.True(orders < 40 * maxTurns, "the game doesn't go on");
+		for (int plans = 0; !gs.gameIsOver && gs.turnNum <= maxTurns; plans++) {
+			Assert.True(plans < 20 * maxTurns, "the game doesn't go on");
 			if (!gv.ClientHasControl) {
 				Assert.True(gv.viewpointSwitchButton.activeSelf);
 				gv.AllowViewpointChange();
@@ -34,13 +35,22 @@ public class GameViewTests {
 				int burned = gs.gemBurned.Count;
 				gv.BurnConsideredCards();
 				Assert.Equal(burned + GameState.cardsBurnedPerTurn, gs.gemBurned.Count);
-			} else {
-				Assert.Equal(OrderLegality.Legal, gv.TryOrder(Pick(gs, rnd)));
+				Settle(gv);
+				continue;
 			}
-			// The next order waits for the cards to reach their places, as the bot loop does.
-			StandInHost.Frame();
-			while (Time.realtimeSinceStartup <= gv.cardAreaManager.AnimationFinishTime) StandInHost.Frame(0.1f);
+			List<Order> plan = null;
+			chooser.BeginThink(gs, 0, b => plan = b.PreferredMoves.ToList());
+			foreach (Order order in plan) {
+				Assert.Equal(OrderLegality.Legal, gv.TryOrder(order));
+				Settle(gv);
+			}
 		}
+	}
+
+	// The next order waits for the cards to reach their places, as the bot loop does.
+	static void Settle(GameView gv) {
+		StandInHost.Frame();
+		while (Time.realtimeSinceStartup <= gv.cardAreaManager.AnimationFinishTime) StandInHost.Frame(0.1f);
 	}
 
 	static PlayerControlType[] Humans(int seats) {
@@ -78,6 +88,28 @@ public class GameViewTests {
 		Assert.Equal(OrderLegality.GameOver, scene.view.TryOrder(Order.DefaultAction));
 		Assert.Equal("The game has ended", scene.Message);
 		AssertViewsMatch(scene);
+	}
+
+	[Fact]
+	public void TheBoundKeysOpenAndCloseThePauseMenuAndEnlargeTheUI() {
+		var scene = new GameViewScene();
+		StartRush(scene, 2);
+		// The main menu closed, as the lobby leaves it once the game starts.
+		scene.mainMenu.Hide();
+		StandInHost.Frame();
+		PauseMenu menu = scene.view.pauseMenu;
+		Pref<bool> enlarge = PrefManager.Get<bool>("UI.Enlarge");
+		bool enlarged = enlarge.Value;
+		Assert.True(menu.Hidden);
+		foreach (bool hidden in new[] { false, true }) {
+			StandInHost.PressKey(Rewired.Player.keyboardMap["UIMenu"]);
+			StandInHost.Frame();
+			Assert.Equal(hidden, menu.Hidden);
+		}
+		StandInHost.PressKey(Rewired.Player.keyboardMap["SizeUI"]);
+		StandInHost.Frame();
+		Assert.Equal(!enlarged, enlarge.Value);
+		Assert.Equal("", scene.errors.ToString());
 	}
 
 	[Fact]

@@ -29,7 +29,7 @@ namespace UnityEngine {
 		public static string deviceName { get { return Environment.MachineName; } }
 	}
 
-	public enum KeyCode { None = 0, Tab = 9, Return = 13, Escape = 27, F5 = 286 }
+	public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, H = 104, K = 107, P = 112, U = 117, V = 118, F5 = 286 }
 
 	public static class Input {
 		public static bool GetKeyDown(KeyCode key) { return StandInHost.keysDown.Contains(key); }

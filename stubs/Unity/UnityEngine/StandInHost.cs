@@ -59,8 +59,8 @@ namespace UnityEngine {
 			return done();
 		}
 
-		/// <summary>Destroys every object (OnDestroy runs); resets time, input, coroutines, tweens and push
-		/// subscriptions; PlayerPrefs are read from their file again at their next use, as in a new run.</summary>
+		/// <summary>Destroys every object (OnDestroy runs); resets time, input (and Rewired's maps), coroutines,
+		/// tweens and push subscriptions; PlayerPrefs are read from their file again at their next use, as in a new run.</summary>
 		public static void Reset() {
 			foreach (var go in objects.ToArray()) if (go.transform.parent == null) DestroyNow(go);
 			objects.Clear();
@@ -72,6 +72,7 @@ namespace UnityEngine {
 			PlayerPrefs.Unload();
 			LeanTween.Clear();
 			Firebase.Messaging.FirebaseMessaging.Clear();
+			Rewired.ReInput.Clear();
 		}
 
 		/// <summary>What Unity does when the player quits: OnApplicationQuit to every live MonoBehaviour, then
