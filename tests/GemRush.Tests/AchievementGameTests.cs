@@ -84,20 +84,8 @@ namespace GemRush.Tests {
 			scene.view.achievementRef = achs;
 			StandInHost.Frame();
 
-			// A one-seat Rush game to 1 point, started until its first room has a door costing only the
-			// seat's colour (Soulstone); the seat holds just the cards that pay it.
-			Door door = null;
-			for (int tries = 0; door == null; ++tries) {
-				Assert.True(tries < 50);
-				scene.view.StartGame(Order.NewGame(GameMode.Rush, 1, new[] { Gem.Soulstone }, (int)GameSetupFlags.SkillModeNone), new[] { PlayerControlType.LocalHuman });
-				door = EnumUtil.GetValues<Direction>().Select(scene.State.TentativeRoom.GetDoor).FirstOrDefault(d => d != null && d.cost.All(g => g == Gem.Soulstone));
-			}
-			Player player = scene.State.CurrentPlayer;
-			var soulstones = Cards.deck.Where(c => c.gems.SequenceEqual(new[] { Gem.Soulstone })).Take(door.cost.Count).ToList();
-			scene.State.gemDraw.AddRange(player.hand);
-			scene.State.gemDraw.RemoveAll(soulstones.Contains);
-			player.hand.Clear();
-			player.hand.AddRange(soulstones);
+			// A one-seat Rush game to 1 point at a door costing only Soulstone, paid with just those cards.
+			List<Card> soulstones = scene.StartAtColourDoor(Gem.Soulstone, out Door door);
 			Assert.Equal(OrderLegality.Legal, scene.view.TryOrder(Order.BuildInDir(door.direction)));
 			Assert.Equal(OrderLegality.Legal, scene.view.TryOrder(new Order(OrderType.ChooseCard, soulstones.Select(c => c.id))));
 			Assert.Equal(OrderLegality.Legal, scene.view.TryOrder(Order.RotateTile(Enumerable.Range(0, 4).First(r => scene.State.CanDoOrder(Order.RotateTile(r)) == OrderLegality.Legal))));

@@ -134,6 +134,24 @@ public sealed class GameViewScene {
 		return map;
 	}
 
+	/// <summary>A one-seat Rush game to 1 point, started until its first room has a door costing only the seat's
+	/// colour; the seat then holds just the cards that pay it, which are returned.</summary>
+	public List<Card> StartAtColourDoor(Gem colour, out Door door) {
+		door = null;
+		for (int tries = 0; door == null; ++tries) {
+			Xunit.Assert.True(tries < 50);
+			view.StartGame(Order.NewGame(GameMode.Rush, 1, new[] { colour }, (int)GameSetupFlags.SkillModeNone), new[] { PlayerControlType.LocalHuman });
+			door = Calvabex.EnumUtil.GetValues<Direction>().Select(State.TentativeRoom.GetDoor).FirstOrDefault(d => d != null && d.cost.All(g => g == colour));
+		}
+		Player player = State.CurrentPlayer;
+		var payment = Cards.deck.Where(c => c.gems.SequenceEqual(new[] { colour })).Take(door.cost.Count).ToList();
+		State.gemDraw.AddRange(player.hand);
+		State.gemDraw.RemoveAll(payment.Contains);
+		player.hand.Clear();
+		player.hand.AddRange(payment);
+		return payment;
+	}
+
 	/// <summary>Builds the scene with its save file in dataDir (a new temp folder when null) and runs its
 	/// first frame, so every Start has run.</summary>
 	public GameViewScene(string dataDir = null) {

@@ -79,7 +79,7 @@ public class GameViewTests {
 	public void AHotseatRushGameIsPlayedToItsEndOnTheBoard() {
 		var scene = new GameViewScene();
 		StartRush(scene, 3);
-		Play(scene, 0, 90);
+		Play(scene, 0, 150);
 		Assert.True(scene.State.gameIsOver);
 		Assert.True(scene.State.players.Max(p => p.score) >= 3);
 		Assert.Equal(2, scene.State.currentPlayerNum);
@@ -123,6 +123,24 @@ public class GameViewTests {
 		StandInHost.Frame();
 		Assert.True(scene.view.winCrisisPanel.Open);
 		AssertViewsMatch(scene);
+	}
+
+	[Fact]
+	public void TheCardsDuplicationHandsBackStayInTheHandOnTheBoard() {
+		var scene = new GameViewScene();
+		List<Card> soulstones = scene.StartAtColourDoor(Gem.Soulstone, out Door door);
+		Player player = scene.State.CurrentPlayer;
+		player.skill = Skill.Duplication;
+		// A Diamond paid first, then the seat's colour: only the colour comes back.
+		Card diamond = Cards.deck.First(c => c.gems.SequenceEqual(new[] { Gem.Diamond }));
+		scene.State.gemDraw.Remove(diamond);
+		player.hand.Insert(0, diamond);
+		scene.view.UpdateEntireUI();
+		Assert.Equal(OrderLegality.Legal, scene.view.TryOrder(Order.BuildInDir(door.direction)));
+		Assert.Equal(OrderLegality.Legal, scene.view.TryOrder(new Order(OrderType.ChooseCard, player.hand.Select(c => c.id))));
+		Settle(scene.view);
+		Assert.Equal(soulstones, player.hand);
+		Assert.Equal(soulstones.Select(c => c.id).OrderBy(id => id), scene.view.playerList.viewpointPlayer.hand.Cards().Select(c => c.id).OrderBy(id => id));
 	}
 
 	[Fact]

@@ -267,20 +267,19 @@ namespace Calvabex.GemRush {
             if (prepared) movesRemaining -= 2;
             if (excavated) player.skillExhausted = true;
 
+            List<Card> back = player.HasSkill(Skill.Duplication) ? cards.Where(card => card.gems.Contains(player.colorGem)).ToList() : new List<Card>();
             foreach (Card card in cards) {
                 player.hand.Remove(card);
             }
             gemDiscard.AddRange(cards);
-            ReportCardsMoved(cardIDs, CardLocations.HandOfPlayer(currentPlayerNum), CardLocation.DiscardPile);
+            // The cards Duplication hands back are reported as never leaving the hand: the view
+            // animates each report on its own, so a card sent away and back in one order is lost.
+            ReportCardsMoved(cards.Except(back).Select(card => card.id), CardLocations.HandOfPlayer(currentPlayerNum), CardLocation.DiscardPile);
             if (player.hand.Count == 0) handEmptiedOnConstructionThisTurn = true;
-            if (player.HasSkill(Skill.Duplication)) {
-                List<Card> back = cards.Where(card => card.gems.Contains(player.colorGem)).ToList();
-                if (back.Count > 0) {
-                    gemDiscard.RemoveAll(card => back.Contains(card));
-                    player.hand.AddRange(back);
-                    ReportCardsMoved(back.Select(card => card.id), CardLocation.DiscardPile, CardLocations.HandOfPlayer(currentPlayerNum));
-                    skillsUsed.Add(Skill.Duplication);
-                }
+            if (back.Count > 0) {
+                gemDiscard.RemoveAll(card => back.Contains(card));
+                player.hand.AddRange(back);
+                skillsUsed.Add(Skill.Duplication);
             }
 
             player.AddPoints(points);
