@@ -23,6 +23,8 @@ namespace Calvabex.GemRushServer {
 
 		HttpListener listener;
 		Thread thread;
+		// Set by Stop: a GetContext that races the listener's Close is never woken by it, so the wait also ends here.
+		readonly ManualResetEvent stopping = new ManualResetEvent(false);
 		readonly object gate = new object();
 		readonly System.Random random = new System.Random();
 		long nextID = 1;
@@ -36,6 +38,7 @@ namespace Calvabex.GemRushServer {
 			// The room tiles the rules deal, as the game's UnityRoomTileLoader reads them.
 			if (RoomTiles.deck.Count == 0) RoomTiles.LoadFromString(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "RoomTiles.csv")));
 			Url = url.EndsWith("/") ? url : url + "/";
+			stopping.Reset();
 			listener = new HttpListener();
 			listener.Prefixes.Add(Url);
 			listener.Start();
@@ -45,6 +48,7 @@ namespace Calvabex.GemRushServer {
 
 		public void Stop() {
 			if (listener == null) return;
+			stopping.Set();
 			listener.Close();
 			thread.Join();
 			listener = null;
@@ -54,7 +58,9 @@ namespace Calvabex.GemRushServer {
 			while (true) {
 				HttpListenerContext context;
 				try {
-					context = listener.GetContext();
+					IAsyncResult pending = listener.BeginGetContext(null, null);
+					if (WaitHandle.WaitAny(new[] { pending.AsyncWaitHandle, stopping }) == 1) return;
+					context = listener.EndGetContext(pending);
 				}
 				catch (Exception) {
 					return; // closed by Stop
