@@ -51,7 +51,8 @@ public class FirebaseManager : MonoBehaviour
     {
 		// The continuation may run off the main thread, so the handlers are only attached once
 		// dependencies are available; on any other status no messages or tokens are ever
-		// processed.
+		// processed. The log's object is read here, as the continuation can't read it.
+		GameObject logObject = gameObject;
 		FirebaseApp.CheckAndFixDependenciesAsync().ContinueWith
 		(
 			task =>
@@ -70,7 +71,7 @@ public class FirebaseManager : MonoBehaviour
 				else
 				{
 					appStatus = AppStatus.Error;
-					Debug.LogError( string.Format( "Could not resolve all Firebase dependencies: {0}", dependencyStatus ), gameObject );
+					Debug.LogError( string.Format( "Could not resolve all Firebase dependencies: {0}", dependencyStatus ), logObject );
 				}
 			}
 		);

@@ -98,8 +98,12 @@ public abstract class Hideable : MonoBehaviour {
     ShowAndHide(waitTime, fadeInTime, fadeOutTime, defaultEase);
   }
 
+  Coroutine showAndHide;
+
   public virtual void ShowAndHide(float waitTime, float fadeInTime, float fadeOutTime, LeanTweenType ease) {
-    StartCoroutine(DoShowAndHide(waitTime, fadeInTime, fadeOutTime, ease));
+    // A new call restarts the wait, so an earlier call's wait can't cut this display short.
+    if (showAndHide != null) StopCoroutine(showAndHide);
+    showAndHide = StartCoroutine(DoShowAndHide(waitTime, fadeInTime, fadeOutTime, ease));
   }
 
   /// <summary>

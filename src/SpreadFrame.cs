@@ -174,8 +174,9 @@ public class SpreadFrame : MonoBehaviour, IPointerEnterHandler, IPointerExitHand
 		// Cleared before the drag-type check so dragging is always reset when the drag ends.
 		dragging = false;
 		if (dragType == DragType.None) return;
-		// The glide restarts from where the frame was dropped and heads toward DesiredPosition.
-		SetMoveOrigin();
+		// The glide restarts from where the frame was dropped and heads toward DesiredPosition
+		// (at once with no glide time).
+		DesiredPosition = _desiredPosition;
 	}
 	
 	public void OnDrag(PointerEventData eventData)

@@ -53,4 +53,10 @@ public class SpreadSize : MonoBehaviour
 		rectTransform.anchoredPosition = newBounds.position;
 		rectTransform.sizeDelta = newBounds.size;
 	}
+
+	private void OnDestroy()
+	{
+		// Unsubscribing stops the spread from calling into a destroyed component.
+		if (spread != null) spread.onBoundsChange -= Resize;
+	}
 }

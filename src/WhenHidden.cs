@@ -19,6 +19,14 @@ public class WhenHidden : MonoBehaviour {
     }
   }
 
+  void OnDestroy() {
+    // Unsubscribing stops the hideable from calling into a destroyed component.
+    if (hideable != null) {
+      hideable.onShow -= UponShow;
+      hideable.onHide -= UponHide;
+    }
+  }
+
   protected void UponShow(float time, LeanTweenType ease) {OnShow.Invoke();}
   protected void UponHide(float time, LeanTweenType ease) {OnHide.Invoke();}
 }

@@ -66,6 +66,9 @@ namespace Calvabex {
         }
 
         protected virtual void UponAchievementUpdated(IAchievement ach) {
+            if (achMgr.Profile == null || string.IsNullOrEmpty(achMgr.Profile.Name)) {
+                return;
+            }
             SaveAch(ach, achMgr.Profile, verbose);
         }
 

@@ -109,8 +109,8 @@ public class CardSpread : CardArea {
 		if (marked) {
 			markedY = spreadRt.rect.height*markRaiseRatio;
 		}
-		// Compares against the parent's y, not the card's, to decide if the mark changed.
-		if (!Mathf.Approximately(spreadRt.anchoredPosition.y, markedY)) {
+		// Compares the card's own y with the marked y to decide if the mark changed.
+		if (!Mathf.Approximately(go.transform.localPosition.y, markedY)) {
 			LeanTween.moveLocalY(go, markedY, markTime);
 			return true;
 		}

@@ -56,6 +56,14 @@ namespace Calvabex.GemRush
       DisplayInstant();
     }
 
+    private void OnEnable()
+    {
+      // A flip cut short when the card was switched off left the area shrunk, so the flip's
+      // result is shown at once instead.
+      if( viewableArea.localScale.x != 1 )
+        DisplayInstant();
+    }
+
     // Public model-centric methods
     public void FlipTo( bool showFront )
     {
@@ -118,9 +126,12 @@ namespace Calvabex.GemRush
     public void DisplayInstant()
     {
       DisplayGems();
-      // Resets both sides to full scale in case an animated flip was cut short at zero width.
+      // Resets both sides and the flipped area to full scale in case an animated flip was cut
+      // short at zero width.
       back.localScale = Vector3.one;
       front.localScale = Vector3.one;
+      LeanTween.cancel( viewableArea.gameObject );
+      viewableArea.localScale = Vector3.one;
       ShowActiveSide();
     }
 

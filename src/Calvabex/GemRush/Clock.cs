@@ -50,7 +50,9 @@ public class Clock : MonoBehaviour {
       // runs out.
       rem -= (int) remSpan.TotalSeconds;
 
-      if (rem != lastTurnSec) {
+      // The bank's prefix follows the turn's sign, so a change of the turn redraws the bank too.
+      bool turnChanged = rem != lastTurnSec;
+      if (turnChanged) {
         lastTurnSec = rem;
         if (turnTime != null) {
           ShowTime(rem, turnTime, false, false);
@@ -61,7 +63,7 @@ public class Clock : MonoBehaviour {
       // Overtime beyond the turn is taken out of the bank. Turn -5 with bank 60 shows 55.
       if (lastTurnSec < 0) { bank += lastTurnSec; }
 
-      if (bank != lastBankSec) {
+      if (bank != lastBankSec || turnChanged) {
         lastBankSec = bank;
         SetExpired(bank < 0);
         // A plus appears while turn time remains, to mark the bank as extra time; a minus appears
@@ -76,9 +78,9 @@ public class Clock : MonoBehaviour {
       if (bankTime != null) {
         bankTime.text = string.Empty;
       }
-      // Resetting to 0 forces a redraw when a game resumes with different values.
-      lastTurnSec = 0;
-      lastBankSec = 0;
+      // Resetting to the unused start value forces a redraw when a game resumes, whatever its values.
+      lastTurnSec = 7672320;
+      lastBankSec = 7672320;
       SetExpired(false);
     }
   }

@@ -22,12 +22,14 @@ namespace Calvabex.GemRush {
         public bool UnknownPlayers { get; protected set; }
 
         /// <summary>
-        /// Each bot gets its own System.Random, so the bots draw from separate random streams.
+        /// Each bot gets its own System.Random, seeded from one shared generator so the bots draw
+        /// from separate random streams even when made within one clock tick.
         /// </summary>
-        public IBot NeophyteBot = BotFactory.NeophyteBot(new SysIRand(new System.Random()));
-        public IBot ApprenticeBot = BotFactory.ApprenticeBot(new SysIRand(new System.Random()));
-        public IBot JourneymanBot = BotFactory.JourneymanBot(new SysIRand(new System.Random()));
-        public IBot AdeptBot = BotFactory.AdeptBot(new SysIRand(new System.Random()));
+        static readonly System.Random seeds = new System.Random();
+        public IBot NeophyteBot = BotFactory.NeophyteBot(new SysIRand(new System.Random(seeds.Next())));
+        public IBot ApprenticeBot = BotFactory.ApprenticeBot(new SysIRand(new System.Random(seeds.Next())));
+        public IBot JourneymanBot = BotFactory.JourneymanBot(new SysIRand(new System.Random(seeds.Next())));
+        public IBot AdeptBot = BotFactory.AdeptBot(new SysIRand(new System.Random(seeds.Next())));
         
 
         /// <summary>

@@ -147,7 +147,7 @@ namespace Calvabex.GemRush {
 			this.playerNum = playerNum;
 			// The game state is indexed directly here, so playerNum must be negative or a valid
 			// index.
-			hand.SetOwner(playerNum < 0 ? null : gs.players[playerNum]);
+			if (hand != null) hand.SetOwner(playerNum < 0 ? null : gs.players[playerNum]);
 			UpdateFromGameState(gs);
 			if (newPlayer && hand != null) {
 				if (verbose) Debug.Log("Spreading hand", gameObject);

@@ -140,11 +140,11 @@ namespace Calvabex.GemRush {
 
       if (pageTxt != null) {
         // The page is shown one-based; for example page 0 of 3 shows "1 / 3".
-        pageTxt.text = $"{currentPage+1} / {pageCount}";
+        pageTxt.text = $"{currentPage+1} / {Mathf.Max(pageCount, 1)}";
       }
 
       if (pageButtons != null) {
-        pageButtons.SetHidden(pageCount == 1);
+        pageButtons.SetHidden(pageCount <= 1);
       }
 
       // If the server reports a page past the end, such as after games were removed, the list

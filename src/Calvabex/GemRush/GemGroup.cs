@@ -147,7 +147,7 @@ namespace Calvabex.GemRush {
 						}
 					}
 				}
-				if (improvUsableWithAnyGem && leftEcho > 0) {
+				if (!improvUsableWithSelectedGem && improvUsableWithAnyGem && leftEcho > 0) {
 					// 8 is the marker that Echoglass is spent instead of a selected gem. Callers
 					// of ImprovGemFor get -1 when Improvisation is not used.
 					improvGem = 8;

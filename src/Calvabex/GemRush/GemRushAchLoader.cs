@@ -17,6 +17,10 @@ namespace Calvabex.GemRush {
         /// single request.
         /// </summary>
         protected List<KeyValuePair<string, int>> queuedUpdates = new List<KeyValuePair<string, int>>();
+        /// <summary>
+        /// Changes whose send failed during a session; they go out again with the next change.
+        /// </summary>
+        protected List<KeyValuePair<string, int>> unsentUpdates = new List<KeyValuePair<string, int>>();
 
         protected virtual NetworkManager netMgr {
             get {
@@ -86,6 +90,7 @@ namespace Calvabex.GemRush {
             // sent again next frame.
             if (profile.AccountID == achMgr.Profile.AccountID) {
                 queuedUpdates.Clear();
+                unsentUpdates.Clear();
             }
             string serializedAchievementData = serializer.SerializeAll(achievements, saveDerivatives);
             netMgr.SendAchievements(serializedAchievementData, (_) => {
@@ -103,6 +108,7 @@ namespace Calvabex.GemRush {
             }
             if (profile.AccountID == achMgr.Profile.AccountID) {
                 queuedUpdates.Clear();
+                unsentUpdates.Clear();
             }
             // The reset call goes to the server with no callbacks, so failures are silent.
             netMgr.ResetAchievements(null, null);
@@ -112,6 +118,8 @@ namespace Calvabex.GemRush {
             // Derived achievements are computed from others, so they are queued only when
             // saveDerivatives is set.
             if (saveDerivatives || !(ach is IDerivativeAchievement)) {
+                queuedUpdates.AddRange(unsentUpdates);
+                unsentUpdates.Clear();
                 queuedUpdates.Add(new KeyValuePair<string, int>(ach.Code, ach.Progress));
             }
         }
@@ -119,15 +127,17 @@ namespace Calvabex.GemRush {
         protected virtual void Update() {
             if (queuedUpdates.Count > 0) {
                 string serializedAchievementData = serializer.SerializePairs(queuedUpdates);
+                var sentUpdates = queuedUpdates.ToList();
                 netMgr.SendAchievements(serializedAchievementData, (_) => {
                     if (verbose) {
                         UnityEngine.Debug.Log("Sent achievements to game server: " + serializedAchievementData, gameObject);
                     }
                 }, (r) => {
                     UnityEngine.Debug.Log("Error sending achievements to server: " + (r != null ? r.message : "Network Error"), gameObject);
+                    if (netMgr.LoggedIn) unsentUpdates.AddRange(sentUpdates);
                 });
-                // The queue is cleared straight after sending, without waiting for the reply, so a
-                // failed send loses those updates.
+                // The queue is cleared straight after sending, without waiting for the reply; a send
+                // that fails during a session keeps its updates for the next change.
                 queuedUpdates.Clear();
             }
         }

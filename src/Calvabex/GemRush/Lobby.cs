@@ -437,7 +437,7 @@ namespace Calvabex.GemRush
                 {
                     // Players fill the first slots in server order. Any remaining slot below
                     // maxPlayers is Empty, and any slot at or above it is Blocked.
-                    if (game.players.Count > slotNum)
+                    if (game.players != null && game.players.Count > slotNum)
                     {
                         if (game.players[slotNum].playerNum >= 0)
                         {

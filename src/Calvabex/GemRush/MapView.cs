@@ -1135,8 +1135,9 @@ namespace Calvabex.GemRush
 			// Screen pixels are converted into the parent's units, so a drag moves the board by
 			// the same on-screen distance.
 			var mapDelta = new Vector2(screenDelta.x / scale.x, screenDelta.y / scale.y) ;
-			var newClampedScreenPosition = ClampScreenPointToCameraBounds(mapRT.anchoredPosition + mapDelta);
-            mapRT.anchoredPosition = newClampedScreenPosition;
+			// The moved position is scaled and rotated, so it is clamped as a focal point on the board.
+			mapRT.anchoredPosition += mapDelta;
+            FocalPoint = ClampBoardPointToCameraBounds(FocalPoint);
 			panTimeSoFar = panTime;
 		}
 		#endregion

@@ -171,10 +171,11 @@ namespace Calvabex.GemRush {
 			float syncStartTimestamp = Time.realtimeSinceStartup;
 			GetJson<string>(apiTimeURL, (timeStr) => {
 				DateTime time;
-				if (DateTime.TryParse(timeStr, out time)) {
+				// Read as UTC, as Now starts from UtcNow and is compared with the games' UTC times.
+				if (DateTime.TryParse(timeStr, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AdjustToUniversal, out time)) {
 					refTime = time;
 					refTimestamp = syncStartTimestamp;
-					Debug.LogFormat("Server time {0}, differs from local time by {1} (from string {2})", refTime, refTime - DateTime.Now, timeStr);
+					Debug.LogFormat("Server time {0}, differs from local time by {1} (from string {2})", refTime, refTime - DateTime.UtcNow, timeStr);
 				}
 				else {
 					Debug.LogError("Couldn't parse server time: " + timeStr);
@@ -197,7 +198,7 @@ namespace Calvabex.GemRush {
 			}
 			else {
 				wantSteamLogin = true;
-				failureCallback(Response<LoginResult>.Fail("Waiting for Steam...", RespCode.OfflineError));
+				if (failureCallback != null) failureCallback(Response<LoginResult>.Fail("Waiting for Steam...", RespCode.OfflineError));
 			}
 		}
 
@@ -340,7 +341,8 @@ namespace Calvabex.GemRush {
 				failureCallback(Response<List<Receiver>>.Fail("No active session", RespCode.OfflineError));
 				return;
 			}
-			Action<List<Receiver>> myCallback = (List<Receiver> result) => { OnGotReceivers(result, token, callback); };
+			SessionToken tokenUsed = token;
+			Action<List<Receiver>> myCallback = (List<Receiver> result) => { OnGotReceivers(result, tokenUsed, callback); };
 			PostJson<List<Receiver>>(receiversURL, token, myCallback, failureCallback);
 		}
 
@@ -839,7 +841,7 @@ namespace Calvabex.GemRush {
 				else {
 					switch (response.code) {
 						case RespCode.NotLoggedIn:
-							if (LoggedIn && lastLoginRequest != null && lastLoginAttemptStartedTime + 10 > Time.realtimeSinceStartup) {
+							if (LoggedIn && lastLoginRequest != null && lastLoginAttemptStartedTime + 10 < Time.realtimeSinceStartup) {
 								Login(lastLoginRequest, false);
 								if (response.message != null) response.message += "; refreshing login...";
 							}

@@ -73,8 +73,9 @@ public class PawnOrganizer : MonoBehaviour {
 			initialized = true;
 			// clear out slots
 			foreach (Transform slot in slots) {
-				foreach (Transform child in slot) {
-					DestroyImmediate(child.gameObject);
+				// Backwards, as each destroy shifts the children after it.
+				for (int i = slot.childCount - 1; i >= 0; i--) {
+					DestroyImmediate(slot.GetChild(i).gameObject);
 				}
 			}
 		}

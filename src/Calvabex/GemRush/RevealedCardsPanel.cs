@@ -204,6 +204,7 @@ namespace Calvabex.GemRush
 				if (gameState.subseqPhase == SubseqPhase.ConfirmDraw)
 				{
 					this.selectedCards.Clear();
+					this.ReevaluateMarks();
 				}
 				else if (this.revealedCards.activeCriteria != null && this.revealedCards.activeCriteria(cardView.card, gameState))
 				{

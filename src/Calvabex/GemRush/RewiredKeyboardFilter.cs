@@ -27,6 +27,20 @@ namespace Calvabex.GemRush
             system = EventSystem.current;
         }
 
+        void OnDisable()
+        {
+            // Gives the keyboard back if the filter stops while a field has it; Update takes it
+            // again once the filter is back on and the field still has focus.
+            if (!keyboardEnabledLastFrame)
+            {
+                foreach (var player in ReInput.players.AllPlayers)
+                {
+                    player.controllers.maps.SetAllMapsEnabled(true, ControllerType.Keyboard);
+                }
+                keyboardEnabledLastFrame = true;
+            }
+        }
+
         void Update()
         {
             // Figure out if the input field has focus

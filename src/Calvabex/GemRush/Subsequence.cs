@@ -97,7 +97,7 @@ public class Subsequence{
             // Cards are taken from the top of the discard pile, that is the end of the list,
             // skipping any that were just discarded to pay for this ability. Fewer cards are drawn
             // if not enough remain.
-            for (int i = gs.gemDiscard.Count - 1; i >= 0; i--) {
+            for (int i = gs.gemDiscard.Count - 1; i >= 0 && drawn.Count < drawnAmount; i--) {
                 if (gs.prevDiscardIDs != null && gs.prevDiscardIDs.Contains(gs.gemDiscard[i].id)) {
                     continue; // Cannot draw any used this turn
                 }

@@ -19,9 +19,9 @@ namespace Calvabex.GemRush {
             // Walks backwards so that RemoveAt does not shift the tiles still to be checked.
             for (int i = RoomTiles.deck.Count - 1; i >= 0; i--) {
                 RoomTile tile = RoomTiles.deck[i];
-                // Tiles with no ability are only logged and stay in the deck; "Void" is expected
-                // to have none.
-                if (tile.ability == null && tile.tunnel == Tunnel.None && tile.name != "Void") {
+                // Tiles with no ability are only logged and stay in the deck, unless they have no
+                // doors either; "Void" is expected to have none.
+                if (tile.ability == null && tile.tunnel == Tunnel.None && tile.name != "Void" && tile.doors.Count > 0) {
                     noAbility.Add(tile);
                 } else if (names.Contains(tile.name)) {
                     banned.Add(tile);

@@ -1,6 +1,6 @@
 // The host's entry point of the Unity stand-in (not part of Unity's API): runs frames the way Unity's player
-// loop does (Awake/OnEnable when active, Start before the first Update, coroutines, Update, LateUpdate,
-// deferred Destroy with OnDestroy), advances Time, and lets a host or test set the input of a frame.
+// loop does (Awake/OnEnable when active, OnDisable when deactivated, Start before the first Update, coroutines,
+// Update, LateUpdate, deferred Destroy with OnDisable and OnDestroy), advances Time, and lets a host or test set the input of a frame.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -124,10 +124,14 @@ namespace UnityEngine {
 			foreach (Transform child in go.transform) if (child.gameObject.activeSelf) Activated(child.gameObject);
 		}
 
-		// A GameObject left the hierarchy's active part: its coroutines stop, as in Unity.
+		// A GameObject left the hierarchy's active part: its coroutines stop and its behaviours get OnDisable, as in Unity.
 		internal static void Deactivated(GameObject go) {
-			foreach (var c in go.components) if (c is MonoBehaviour mb) StopAllCoroutines(mb);
-			foreach (Transform child in go.transform) Deactivated(child.gameObject);
+			foreach (var c in go.components.ToArray()) if (c is MonoBehaviour mb) { StopAllCoroutines(mb); Disable(mb); }
+			foreach (Transform child in go.transform) if (child.gameObject.activeSelf) Deactivated(child.gameObject);
+		}
+
+		static void Disable(MonoBehaviour mb) {
+			if (mb.awoken && mb.enabled && !mb.destroyed) Send(mb, "OnDisable");
 		}
 
 		internal static void QueueDestroy(Object obj) {
@@ -151,6 +155,7 @@ namespace UnityEngine {
 		static void DestroyComponent(Component c) {
 			if (c is MonoBehaviour mb) {
 				StopAllCoroutines(mb);
+				if (mb.gameObject.activeInHierarchy) Disable(mb);
 				if (mb.awoken) Send(mb, "OnDestroy");
 			}
 			c.destroyed = true;

@@ -14,6 +14,7 @@ namespace UnityEngine {
 
 		public Transform parent { get { return parentT; } }
 		public int childCount { get { return children.Count; } }
+		public Transform GetChild(int index) { return children[index]; }
 
 		public void SetParent(Transform p) { SetParent(p, true); }
 		public void SetParent(Transform p, bool worldPositionStays) {

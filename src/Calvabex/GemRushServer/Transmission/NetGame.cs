@@ -1,6 +1,7 @@
 namespace Calvabex.GemRushServer.Transmission {
 	using System;
 	using System.Collections.Generic;
+	using System.Globalization;
 	
 	[Serializable]
 	public class NetGame : NetGameSettings {
@@ -58,10 +59,11 @@ namespace Calvabex.GemRushServer.Transmission {
 	}
 
 	public void CopyStringsToDates() {
-		// A string that fails to parse leaves the field as DateTime.MinValue, with no error.
-		DateTime.TryParse(turnStartTimeStr, out turnStartTime);
-			DateTime.TryParse(createdTimeStr, out createdTime);
-			DateTime.TryParse(modifiedTimeStr, out modifiedTime);
+		// The times are read as UTC, as BankNeeded and TimeExpired compare them with UtcNow. A
+		// string that fails to parse leaves the field as DateTime.MinValue, with no error.
+		DateTime.TryParse(turnStartTimeStr, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal, out turnStartTime);
+			DateTime.TryParse(createdTimeStr, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal, out createdTime);
+			DateTime.TryParse(modifiedTimeStr, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal, out modifiedTime);
 	}
 
 	public void SetModifiedNow() {
