@@ -99,7 +99,7 @@ namespace Calvabex {
         }
 
         /// <summary>
-        /// Inactive lists skip updates; OnEnable refreshes them when shown.
+        /// Inactive lists skip updates; OnEnable refreshes them when shown, if they have a manager.
         /// </summary>
         protected virtual void UponDataLoad() {
             if (gameObject.activeInHierarchy && updateOnLoad) {
@@ -108,7 +108,7 @@ namespace Calvabex {
         }
 
         protected virtual void OnEnable() {
-            if (updateOnEnable) {
+            if (updateOnEnable && achievements != null && achievements.achMgr != null) {
                 FillDisplay();
             }
         }

@@ -66,6 +66,14 @@ namespace Calvabex {
             achMgr.OnProfileLoaded += ClearQueue;
         }
 
+        protected virtual void OnDestroy() {
+            // Unsubscribing stops the manager from calling into a destroyed toast.
+            if (achMgrRef != null && achMgr != null) {
+                achMgr.OnAchievementCompleted -= ShowToast;
+                achMgr.OnProfileLoaded -= ClearQueue;
+            }
+        }
+
         protected virtual void ClearQueue() {
             upcomingToasts.Clear();
         }

@@ -16,6 +16,8 @@ namespace GemRush.Tests {
 	[Collection("Engine")]
 	public class AchievementGameTests : IDisposable {
 		public AchievementGameTests() {
+			// PlayerPrefs in a folder of their own, so no earlier run's progress is read back.
+			Environment.SetEnvironmentVariable("GEMRUSH_DATA_DIR", System.IO.Directory.CreateTempSubdirectory("gemrush-ach").FullName);
 			StandInHost.Reset();
 			PlayerPrefs.DeleteAll();
 		}
@@ -131,6 +133,20 @@ namespace GemRush.Tests {
 			detail.ShowAchievement(achMgr["tables"]);
 			Assert.Equal("1 / 3", detail.progressText.text);
 			Assert.Equal(new[] { "Solo", "Duel", "Trio", "Quartet", "Quintet", "Sextet", "Full House" }, Entries(detail.collectionList));
+
+			// A list with no manager, filled only by the view that holds it, shows nothing when switched on.
+			var bare = NewList(null);
+			var errors = new System.IO.StringWriter();
+			var stderr = Console.Error;
+			Console.SetError(errors);
+			try {
+				bare.gameObject.SetActive(true);
+				StandInHost.Frame();
+			} finally {
+				Console.SetError(stderr);
+			}
+			Assert.Empty(Entries(bare));
+			Assert.Equal("", errors.ToString());
 		}
 
 		[Fact]
@@ -177,6 +193,24 @@ namespace GemRush.Tests {
 						Assert.Equal("Q" + result.userID, achs.achMgr.Profile.Name);
 						Assert.True(StandInHost.RunUntil(serverHolds("points:55", "turn1:2")));
 						Assert.Equal(2, PlayerPrefs.GetInt(key + "turn1"));
+
+						// A change sent while the server is down goes out with the next change.
+						Assert.True(StandInHost.RunUntil(() => !asking));
+						server.Stop();
+						achs.achMgr.NoteProgress("points", 5);
+						StandInHost.RunUntil(() => false, 1f);
+						server.Start(server.Url);
+						achs.achMgr.NoteProgress("turn1", 3);
+						Assert.True(StandInHost.RunUntil(serverHolds("points:60", "turn1:3")));
+
+						// Once the server has ended the session, a refused send logs in again, and the account
+						// then gets the change.
+						using (var http = new System.Net.Http.HttpClient())
+							http.PostAsync(server.Url + "api/login/logout", new System.Net.Http.StringContent(JsonUtility.ToJson(result.token))).Wait();
+						StandInHost.RunUntil(() => false, 11f);
+						achs.achMgr.NoteProgress("points", 10);
+						Assert.True(StandInHost.RunUntil(() => net.lastLoginResult != result));
+						Assert.True(StandInHost.RunUntil(serverHolds("points:70")));
 					}
 				}
 			} finally {

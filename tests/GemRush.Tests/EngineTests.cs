@@ -43,6 +43,19 @@ public class EngineTests {
 		Assert.False(msg.window.Hidden);
 		Assert.Equal("second", msg.text.text);
 		Assert.True(StandInHost.RunUntil(() => msg.window.Hidden, 1f));
+
+		// A toast shown again stays for its whole wait too.
+		var toast = new GameObject("Toast").AddComponent<TextToast>();
+		toast.items = new System.Collections.Generic.List<Hideable> { msg.window };
+		toast.inverted = new System.Collections.Generic.List<Hideable>();
+		toast.text = msg.text;
+		toast.showTime = 1f;
+		toast.Toast("first");
+		StandInHost.RunUntil(() => false, 1f);
+		toast.Toast("second");
+		StandInHost.RunUntil(() => false, 1f);
+		Assert.False(toast.Hidden);
+		Assert.True(StandInHost.RunUntil(() => toast.Hidden, 1f));
 	}
 
 	[Fact]

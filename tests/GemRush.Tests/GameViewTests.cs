@@ -109,6 +109,21 @@ public class GameViewTests {
 		StandInHost.PressKey(Rewired.Player.keyboardMap["SizeUI"]);
 		StandInHost.Frame();
 		Assert.Equal(!enlarged, enlarge.Value);
+
+		// While a dialog's text field has focus the keys type; once the dialog closes they work again.
+		new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
+		var dialog = new GameObject("Dialog");
+		dialog.AddComponent<RewiredKeyboardFilter>();
+		var field = new GameObject("Field").AddComponent<TMPro.TMP_InputField>();
+		field.transform.SetParent(dialog.transform);
+		field.ActivateInputField();
+		foreach (bool open in new[] { true, false }) {
+			dialog.SetActive(open);
+			StandInHost.Frame();
+			StandInHost.PressKey(Rewired.Player.keyboardMap["SizeUI"]);
+			StandInHost.Frame();
+			Assert.Equal(open ? !enlarged : enlarged, enlarge.Value);
+		}
 		Assert.Equal("", scene.errors.ToString());
 	}
 
@@ -141,6 +156,56 @@ public class GameViewTests {
 		Settle(scene.view);
 		Assert.Equal(soulstones, player.hand);
 		Assert.Equal(soulstones.Select(c => c.id).OrderBy(id => id), scene.view.playerList.viewpointPlayer.hand.Cards().Select(c => c.id).OrderBy(id => id));
+	}
+
+	[Fact]
+	public void TheHandsCardsComeBackInPlaceAndWhole() {
+		var scene = new GameViewScene();
+		GameView gv = scene.view;
+		scene.StartAtColourDoor(Gem.Soulstone, out Door door);
+		Assert.Equal(OrderLegality.Legal, gv.TryOrder(Order.BuildInDir(door.direction)));
+		Settle(gv);
+		// A card clicked to pay for the door moves out of the row, and clicked again moves back.
+		CardView card = gv.playerList.viewpointPlayer.hand.First();
+		((RectTransform)card.transform.parent).sizeDelta = new Vector2(80, 120);
+		foreach (float y in new[] { -60f, 0f }) {
+			gv.SelectHandCard(card);
+			StandInHost.RunUntil(() => false, 0.5f);
+			Assert.Equal(y, card.transform.localPosition.y);
+		}
+
+		// A display switched off while its card turns over shows the card whole when it is back.
+		DwarfStatus display = gv.playerList.viewpointPlayer;
+		card.DisplayInstant(!display.hand.faceUp);
+		card.FlipTo(display.hand.faceUp);
+		StandInHost.Frame();
+		display.gameObject.SetActive(false);
+		StandInHost.RunUntil(() => false, 1f);
+		display.gameObject.SetActive(true);
+		display.SyncHand(scene.State);
+		Assert.Equal(1f, card.viewableArea.localScale.x);
+
+		// A display with no hand of its own shows the seat all the same.
+		var bare = new GameObject("Bare").AddComponent<DwarfStatus>();
+		bare.score = bare.gameObject.AddComponent<TMPro.TextMeshProUGUI>();
+		bare.Set(0, scene.State);
+		Assert.Equal(scene.State.players[0].score.ToString(), bare.score.text);
+		Assert.Equal("", scene.errors.ToString());
+	}
+
+	[Fact]
+	public void DraggingTheZoomedTurnedBoardStopsAtItsEdge() {
+		var scene = new GameViewScene();
+		StartRush(scene, 2);
+		MapView map = scene.view.mapView;
+		((RectTransform)map.transform.parent).sizeDelta = new Vector2(200, 200);
+		map.ZoomByInstant(2f);
+		map.RotateByInstant(90f);
+		Vector2 corner = map.BoardToScreen(map.ClampBoardPointToCameraBounds(map.ScreenToBoard(new Vector2(1e6f, 1e6f))));
+		map.PanByTouchDeltaInstant(new Vector2(1e6f, 1e6f));
+		Vector2 focus = map.BoardToScreen(map.FocalPoint);
+		Assert.Equal(Mathf.Abs(corner.x), Mathf.Abs(focus.x), 3);
+		Assert.Equal(Mathf.Abs(corner.y), Mathf.Abs(focus.y), 3);
 	}
 
 	[Fact]

@@ -162,20 +162,33 @@ namespace GemRush.Tests {
 
 		[Fact]
 		public void LobbyWithBotStartsAndTheBotAnswersMoves() {
-			var scene = new GameViewScene();
-			var alice = Join("Alice", scene);
-			NewLobby(alice);
-			alice.lobby.AddBot(BotFactory.NeophyteBotID);
-			Assert.True(StandInHost.RunUntil(() => alice.lobby.slots[1].Status == Slot.SlotStatus.BotNeophyte));
-			alice.lobby.StartGame();
-			Assert.True(StandInHost.RunUntil(() => scene.State != null && scene.view.ClientHasControl, 30));
-			Assert.True(alice.nm.netGame.HasStarted());
-			int turn = scene.State.turnNum;
-			PlayTurn(scene);
-			// The server plays the bot's turn; the client follows its log back to Alice's next turn.
-			Assert.True(StandInHost.RunUntil(() => scene.State.turnNum == turn + 2 && scene.view.ClientHasControl, 60));
-			Assert.Equal(alice.nm.OurUserID, alice.nm.netGame.activeUserID);
-			Assert.Equal("", scene.errors.ToString());
+			// On a machine whose clock is not on UTC.
+			Environment.SetEnvironmentVariable("TZ", "America/New_York");
+			TimeZoneInfo.ClearCachedData();
+			try {
+				var scene = new GameViewScene();
+				var turnShown = scene.view.gameClock.turnTime = new GameObject("Turn").AddComponent<TextMeshProUGUI>();
+				var alice = Join("Alice", scene);
+				NewLobby(alice);
+				alice.lobby.AddBot(BotFactory.NeophyteBotID);
+				Assert.True(StandInHost.RunUntil(() => alice.lobby.slots[1].Status == Slot.SlotStatus.BotNeophyte));
+				alice.lobby.StartGame();
+				Assert.True(StandInHost.RunUntil(() => scene.State != null && scene.view.ClientHasControl, 30));
+				Assert.True(alice.nm.netGame.HasStarted());
+				// The turn has just begun: its whole day is left, none of the bank is needed.
+				Assert.InRange(alice.nm.netGame.BankNeeded(), -24 * 60 * 60, -24 * 60 * 60 + 60);
+				StandInHost.Frame();
+				Assert.Equal("24.0h", turnShown.text);
+				int turn = scene.State.turnNum;
+				PlayTurn(scene);
+				// The server plays the bot's turn; the client follows its log back to Alice's next turn.
+				Assert.True(StandInHost.RunUntil(() => scene.State.turnNum == turn + 2 && scene.view.ClientHasControl, 60));
+				Assert.Equal(alice.nm.OurUserID, alice.nm.netGame.activeUserID);
+				Assert.Equal("", scene.errors.ToString());
+			} finally {
+				Environment.SetEnvironmentVariable("TZ", null);
+				TimeZoneInfo.ClearCachedData();
+			}
 		}
 
 		[Fact]

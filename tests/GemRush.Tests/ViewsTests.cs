@@ -62,6 +62,21 @@ public class ViewsTests {
 		// Dropped, A glides to the slot after B's.
 		float fromB = frame.transform.position.x - spread[0].transform.parent.position.x;
 		Assert.Equal(100f, fromB, 3);
+
+		// A box sized to the row follows its changes until the box is destroyed.
+		var box = new GameObject("Box");
+		box.SetActive(false);
+		var size = box.AddComponent<SpreadSize>();
+		size.spread = spread;
+		size.resizeTime = 0.2f;
+		box.SetActive(true);
+		StandInHost.Frame();
+		spread.Add(new GameObject("D"), true);
+		Assert.True(LeanTween.isTweening(box));
+		Object.Destroy(box);
+		StandInHost.RunUntil(() => false, 0.5f);
+		spread.Add(new GameObject("E"), true);
+		Assert.False(LeanTween.isTweening(box));
 	}
 
 	// A two-player game past its setup, and the game view as the scene holds it (its Start not
