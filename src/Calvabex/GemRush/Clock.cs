@@ -50,9 +50,9 @@ public class Clock : MonoBehaviour {
       // runs out.
       rem -= (int) remSpan.TotalSeconds;
 
-      // The bank's prefix follows the turn's sign, so a change of the turn redraws the bank too.
-      bool turnChanged = rem != lastTurnSec;
-      if (turnChanged) {
+      // The bank's prefix follows the turn's sign, so a change of that sign redraws the bank too.
+      bool turnSignChanged = System.Math.Sign(rem) != System.Math.Sign(lastTurnSec);
+      if (rem != lastTurnSec) {
         lastTurnSec = rem;
         if (turnTime != null) {
           ShowTime(rem, turnTime, false, false);
@@ -63,7 +63,7 @@ public class Clock : MonoBehaviour {
       // Overtime beyond the turn is taken out of the bank. Turn -5 with bank 60 shows 55.
       if (lastTurnSec < 0) { bank += lastTurnSec; }
 
-      if (bank != lastBankSec || turnChanged) {
+      if (bank != lastBankSec || turnSignChanged) {
         lastBankSec = bank;
         SetExpired(bank < 0);
         // A plus appears while turn time remains, to mark the bank as extra time; a minus appears

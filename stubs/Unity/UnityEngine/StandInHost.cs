@@ -1,6 +1,7 @@
 // The host's entry point of the Unity stand-in (not part of Unity's API): runs frames the way Unity's player
 // loop does (Awake/OnEnable when active, OnDisable when deactivated, Start before the first Update, coroutines,
-// Update, LateUpdate, deferred Destroy with OnDisable and OnDestroy), advances Time, and lets a host or test set the input of a frame.
+// Update, LateUpdate, deferred Destroy with OnDisable and OnDestroy), advances Time, and lets a host or test set
+// the input of a frame.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -124,7 +125,8 @@ namespace UnityEngine {
 			foreach (Transform child in go.transform) if (child.gameObject.activeSelf) Activated(child.gameObject);
 		}
 
-		// A GameObject left the hierarchy's active part: its coroutines stop and its behaviours get OnDisable, as in Unity.
+		// A GameObject left the hierarchy's active part: its coroutines stop and its behaviours get OnDisable, as in
+		// Unity.
 		internal static void Deactivated(GameObject go) {
 			foreach (var c in go.components.ToArray()) if (c is MonoBehaviour mb) { StopAllCoroutines(mb); Disable(mb); }
 			foreach (Transform child in go.transform) if (child.gameObject.activeSelf) Deactivated(child.gameObject);
