@@ -7,8 +7,8 @@ namespace Calvabex.GemRushServer.Transmission {
 	  public string prevTimestamp;
 	
 	public UpdateRequest() {}
-	  public UpdateRequest(string str) {
-		prevTimestamp = str;
+	  public UpdateRequest(string timestamp) {
+		prevTimestamp = timestamp;
 	  }
 	  /// <summary>
 	  /// The "o" format matches the strings NetGame writes, so timestamps compare the same way.
