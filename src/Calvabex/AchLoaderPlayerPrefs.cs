@@ -7,7 +7,7 @@ namespace Calvabex {
         public bool saveDerivatives;
         public bool verbose;
         public string keyFormat = "Achievements.{0}.{1}";
-        protected AchSerializer dbgSrl = new AchSerializer(':', '\n');
+        protected AchSerializer debugSerializer = new AchSerializer(':', '\n');
 
         /// <summary>
         /// Progress is written as soon as it changes, not only when SaveAll runs.
@@ -38,7 +38,7 @@ namespace Calvabex {
                 }
             }
             if (verbose) {
-                Debug.Log($"Loaded {progressData.Count} achievements for {profile.Name} from PlayerPrefs: {dbgSrl.SerializePairs(progressData)}", gameObject);
+                Debug.Log($"Loaded {progressData.Count} achievements for {profile.Name} from PlayerPrefs: {debugSerializer.SerializePairs(progressData)}", gameObject);
             }
             callback?.Invoke(this, profile, progressData);
         }

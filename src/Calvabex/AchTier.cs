@@ -83,7 +83,7 @@ namespace Calvabex {
 
         /// <summary>
         /// Tiers themselves are not available directly from the AchievementManager.
-        /// To get all the tiers for an achievement see AchievementHelper.AllTiers
+        /// To get all the tiers for an achievement see IAchievementExtensions.AllTiers
         /// for a particular achievement's tiers see IAchievement.Tiers.
         /// </summary>
         public List<IAchievement> Tiers => null;
