@@ -22,7 +22,7 @@ public class DisabledEffect : MonoBehaviour
 
 	public float disabledScalarMult = 1;
     public Color disabledColorMult = new Color(0.75f, 0.75f, 0.75f, 0.75f);
-    private bool wasInteractible;
+    private bool wasInteractable;
     // Start is called before the first frame update
     void Start()
     {
@@ -51,7 +51,7 @@ public class DisabledEffect : MonoBehaviour
 
         // The button is assumed to start interactable. If it starts disabled, the first Update
         // applies the tint.
-        wasInteractible = true;
+        wasInteractable = true;
     }
 
     // Update is called once per frame
@@ -59,7 +59,7 @@ public class DisabledEffect : MonoBehaviour
     {
         // Colours change only when the state flips, and always from the originals, so the tint
         // never builds up.
-        if (btn != null && btn.interactable != wasInteractible)
+        if (btn != null && btn.interactable != wasInteractable)
         {
             if (btn.interactable)
             {
@@ -90,7 +90,7 @@ public class DisabledEffect : MonoBehaviour
                         TMPText[a].color = originalColorsTMP[a] * disabledColorMult * disabledScalarMult;
             }
 
-            wasInteractible = btn.interactable;
+            wasInteractable = btn.interactable;
         }
     }
 }
