@@ -157,17 +157,17 @@ namespace Calvabex.GemRush
       {
         // The extra slot matches the layout: one-gem cards and two-gem cards each have their own
         // extra image.
-        Image i = ( card.gems.Length == 1 ) ? singleExtra : doubleExtra;
-        i.enabled = true;
-        i.sprite = GemCatalog.CardExtraGem( extraGem.Value );
+        Image extraImage = ( card.gems.Length == 1 ) ? singleExtra : doubleExtra;
+        extraImage.enabled = true;
+        extraImage.sprite = GemCatalog.CardExtraGem( extraGem.Value );
       }
       // Duplication Skill icon
       else if( owningPlayer != null && owningPlayer.HasSkill( Skill.Duplication ) &&
           card.gems.Contains( owningPlayer.colorGem ) )
       {
-        Image i = ( card.gems.Length == 1 ) ? singleExtra : doubleExtra;
-        i.enabled = true;
-        i.sprite = GemCatalog.one.cardDuplicationIcon;
+        Image extraImage = ( card.gems.Length == 1 ) ? singleExtra : doubleExtra;
+        extraImage.enabled = true;
+        extraImage.sprite = GemCatalog.one.cardDuplicationIcon;
       }
     }
 
@@ -241,7 +241,7 @@ namespace Calvabex.GemRush
     public void CheckTransmogrification( GameState gs )
     {
       // The null check keeps a card-less view from matching a null transmogrified card.
-      bool shouldBeTransmogrified = ( gs.transmogrifiedCard == card && card != null ) ? true : false;
+      bool shouldBeTransmogrified = gs.transmogrifiedCard == card && card != null;
       SetTransmogrified( shouldBeTransmogrified, gs );
     }
 

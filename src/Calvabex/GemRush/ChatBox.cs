@@ -294,7 +294,7 @@ namespace Calvabex.GemRush
     public void Resize( bool forceToBottom = false )
     {
       // Height of the visible area holding the content.
-      float containerHeight = ((RectTransform)contentRect.parent).GetComponent<RectTransform>().rect.height;
+      float containerHeight = ((RectTransform)contentRect.parent).rect.height;
 
       // First, see if we should push the "bring down" threshold
       bool pushedPastThreshold = contentRect.anchoredPosition.y + 20 > contentRect.sizeDelta.y;

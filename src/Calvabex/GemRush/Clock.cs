@@ -45,10 +45,10 @@ public class Clock : MonoBehaviour {
     if ((Game != null) && (Game.IsInProgress())) {
 
       int rem = Game.turnTime;
-      var remSpan = (netMgr.Now - Game.turnStartTime);
+      var elapsed = (netMgr.Now - Game.turnStartTime);
       // Whole elapsed seconds are subtracted, so the turn counter goes negative once the turn time
       // runs out.
-      rem -= (int) remSpan.TotalSeconds;
+      rem -= (int) elapsed.TotalSeconds;
 
       // The bank's prefix follows the turn's sign, so a change of that sign redraws the bank too.
       bool turnSignChanged = System.Math.Sign(rem) != System.Math.Sign(lastTurnSec);

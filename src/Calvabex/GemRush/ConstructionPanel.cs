@@ -100,14 +100,14 @@ namespace Calvabex.GemRush
 			}
 		}
 
-		protected void ShowGems (GemGroup cost, Transform container)
+		protected void ShowGems (GemGroup gems, Transform container)
 		{
 			this.DeleteChildren(container);
-			foreach (Gem current in cost)
+			foreach (Gem gem in gems)
 			{
 				GemView gemView = Object.Instantiate<GemView>(this.gemTemplate, container, false);
 				gemView.gameObject.SetActive(true);
-				gemView.ShowGem(current, Skill.None);
+				gemView.ShowGem(gem, Skill.None);
 			}
 		}
 
@@ -121,11 +121,11 @@ namespace Calvabex.GemRush
 			this.DeleteChildren(this.spentGemContainer);
 			// Copies paid so the slots can use up gems without touching the caller's count, except
 			// for the Transmutation write-back at the end.
-			GemGroup costRemaining = new GemGroup(paid);
+			GemGroup paidRemaining = new GemGroup(paid);
 			int improvGem = -1;
 			if (player.HasSkill(Skill.Improvisation))
 			{
-				improvGem = costRemaining.ImprovGemFor(cost, player, false);
+				improvGem = paidRemaining.ImprovGemFor(cost, player, false);
 			}
 			bool prepare = false;
 			if (player.HasSkill(Skill.Preparation))
@@ -133,7 +133,7 @@ namespace Calvabex.GemRush
 				// Preparation needs 2 moves left after reaching the room. A paid Warpstone covers
 				// the travel, so the distance is subtracted only when no Warpstone was paid.
 				int movesLeft = gs.movesRemaining;
-				if (costRemaining[Gem.Warpstone] <= 0)
+				if (paidRemaining[Gem.Warpstone] <= 0)
 				{
 					movesLeft -= gs.TentativeRoom.distFromPlayer + 1;
 				}
@@ -156,20 +156,20 @@ namespace Calvabex.GemRush
 					// The order of these branches is the order in which substitutes are used.
 					// Reordering them changes which paid gems are spent and what counts as left
 					// over.
-					if (costRemaining[gem] > 0)
+					if (paidRemaining[gem] > 0)
 					{
-						costRemaining[gem]--;
+						paidRemaining[gem]--;
 						gemView.ShowGem(gem);
 						isNotFirstGemOfSort = true;
 					}
-					else if (isNotFirstGemOfSort && costRemaining[Gem.Echoglass] > 0)
+					else if (isNotFirstGemOfSort && paidRemaining[Gem.Echoglass] > 0)
 					{
-						costRemaining[Gem.Echoglass]--;
+						paidRemaining[Gem.Echoglass]--;
 						gemView.ShowGem(Gem.Echoglass);
 					}
-					else if (costRemaining[Gem.Diamond] > 0 && Gems.IsStandard(gem))
+					else if (paidRemaining[Gem.Diamond] > 0 && Gems.IsStandard(gem))
 					{
-						costRemaining[Gem.Diamond]--;
+						paidRemaining[Gem.Diamond]--;
 						gemView.ShowGem(Gem.Diamond);
 					}
 					else if (improvGem >= 0 && gem != Gem.Warpstone)
@@ -178,24 +178,24 @@ namespace Calvabex.GemRush
 						// Improvisation covers at most one slot.
 						improvGem = -1;
 					}
-					else if (player.HasSkill(Skill.Specialization) && gem != Gem.Warpstone && costRemaining[player.colorGem] > 0)
+					else if (player.HasSkill(Skill.Specialization) && gem != Gem.Warpstone && paidRemaining[player.colorGem] > 0)
 					{
-						costRemaining[player.colorGem]--;
+						paidRemaining[player.colorGem]--;
 						gemView.ShowGem(player.colorGem, Skill.Specialization);
 					}
 					else if (excavate && gem != Gem.Warpstone)
 					{
-						gemView.ShowGemCode(11, Skill.Excavation);
+						gemView.ShowGemCode(GemCatalog.FreeGem, Skill.Excavation);
 					}
 					else if (prepare && gem != Gem.Warpstone)
 					{
 						// Preparation covers at most one slot.
 						prepare = false;
-						gemView.ShowGemCode(13, Skill.Preparation);
+						gemView.ShowGemCode(GemCatalog.MoveGem, Skill.Preparation);
 					}
 					else if (player.HasSkill(Skill.Oblation) && gem != Gem.Warpstone)
 					{
-						gemView.ShowGemCode(12, Skill.Oblation);
+						gemView.ShowGemCode(GemCatalog.VictoryGem, Skill.Oblation);
 						oblationCount++;
 					}
 					else
@@ -217,42 +217,42 @@ namespace Calvabex.GemRush
 				{
 					// Transmutation fills one empty slot with two leftover gems of the same kind,
 					// or with one gem plus an Echoglass.
-					while (costRemaining[standardGem] >= 2 && grayIndex < uncoveredGrays.Count)
+					while (paidRemaining[standardGem] >= 2 && grayIndex < uncoveredGrays.Count)
 					{
 						uncoveredGrays[grayIndex++].ShowDouble(standardGem, Skill.Transmutation);
-						costRemaining[standardGem] -= 2;
+						paidRemaining[standardGem] -= 2;
 					}
-					if (costRemaining[standardGem] > 0 && costRemaining[Gem.Echoglass] > 0 && grayIndex < uncoveredGrays.Count)
+					if (paidRemaining[standardGem] > 0 && paidRemaining[Gem.Echoglass] > 0 && grayIndex < uncoveredGrays.Count)
 					{
 						uncoveredGrays[grayIndex++].ShowGems(standardGem, Gem.Echoglass, Skill.Transmutation);
-						costRemaining[standardGem]--;
-						costRemaining[Gem.Echoglass]--;
+						paidRemaining[standardGem]--;
+						paidRemaining[Gem.Echoglass]--;
 					}
 					if (grayIndex >= uncoveredGrays.Count)
 					{
 						break;
 					}
 				}
-				while (costRemaining[Gem.Echoglass] >= 2 && grayIndex < uncoveredGrays.Count)
+				while (paidRemaining[Gem.Echoglass] >= 2 && grayIndex < uncoveredGrays.Count)
 				{
 					uncoveredGrays[grayIndex++].ShowDouble(Gem.Echoglass, Skill.Transmutation);
-					costRemaining[Gem.Echoglass] -= 2;
+					paidRemaining[Gem.Echoglass] -= 2;
 				}
 				// The loop stops once 2 Warpstones would remain, so the toggle below decides
 				// whether the final pair is used for a slot.
-				while (costRemaining[Gem.Warpstone] >= 3 && grayIndex < uncoveredGrays.Count)
+				while (paidRemaining[Gem.Warpstone] >= 3 && grayIndex < uncoveredGrays.Count)
 				{
 					uncoveredGrays[grayIndex++].ShowDouble(Gem.Warpstone, Skill.Transmutation);
-					costRemaining[Gem.Warpstone] -= 2;
+					paidRemaining[Gem.Warpstone] -= 2;
 				}
-				if (costRemaining[Gem.Warpstone] >= 2 && grayIndex < uncoveredGrays.Count)
+				if (paidRemaining[Gem.Warpstone] >= 2 && grayIndex < uncoveredGrays.Count)
 				{
 					// When the cost itself has no Warpstone, turning the toggle on keeps the last
 					// pair unspent. UsableExtras then counts it as an extra.
 					if (this.forceUseWarpstone == null || !this.forceUseWarpstone.isOn || cost[Gem.Warpstone] > 0)
 					{
 						uncoveredGrays[grayIndex++].ShowDouble(Gem.Warpstone, Skill.Transmutation);
-						costRemaining[Gem.Warpstone] -= 2;
+						paidRemaining[Gem.Warpstone] -= 2;
 					}
 					if (this.forceUseWarpstone != null)
 					{
@@ -263,14 +263,14 @@ namespace Calvabex.GemRush
 				{
 					this.forceUseWarpstone.gameObject.SetActive(false);
 				}
-				while (costRemaining[Gem.Orichalcum] >= 2 && grayIndex < uncoveredGrays.Count)
+				while (paidRemaining[Gem.Orichalcum] >= 2 && grayIndex < uncoveredGrays.Count)
 				{
 					uncoveredGrays[grayIndex++].ShowDouble(Gem.Orichalcum, Skill.Transmutation);
-					costRemaining[Gem.Orichalcum] -= 2;
+					paidRemaining[Gem.Orichalcum] -= 2;
 				}
 				// Writes the leftovers back into the caller's paid group for UsableExtras.
-				paid[Gem.Warpstone] = costRemaining[Gem.Warpstone];
-				paid[Gem.Orichalcum] = costRemaining[Gem.Orichalcum];
+				paid[Gem.Warpstone] = paidRemaining[Gem.Warpstone];
+				paid[Gem.Orichalcum] = paidRemaining[Gem.Orichalcum];
 			}
 			else if (this.forceUseWarpstone != null)
 			{

@@ -81,13 +81,13 @@ namespace Calvabex.GemRush
 			public Loc from;
 			public RouteType type;
 			public int directionCode;
-			public RouteStep(Loc dest, RouteType type, int dir) {
-				this.from = dest;
+			public RouteStep(Loc from, RouteType type, int directionCode) {
+				this.from = from;
 				this.type = type;
-				this.directionCode = dir;
+				this.directionCode = directionCode;
 			}
-			public RouteStep(Loc dest, RouteType type, Direction dir) {
-				this.from = dest;
+			public RouteStep(Loc from, RouteType type, Direction dir) {
+				this.from = from;
 				this.type = type;
 				this.directionCode = (int)dir;
 			}
@@ -152,9 +152,8 @@ namespace Calvabex.GemRush
 
 		public Vector2 ScreenToBoard(Vector2 screenPoint)
         {
-            var result = new Vector2(screenPoint.x / roomSize.x + 0.5f * (topRight.x + botLeft.x),
-                                     screenPoint.y / roomSize.y + 0.5f * (topRight.y + botLeft.y));
-            return result;
+            return new Vector2(screenPoint.x / roomSize.x + 0.5f * (topRight.x + botLeft.x),
+                               screenPoint.y / roomSize.y + 0.5f * (topRight.y + botLeft.y));
         }
 
         public Vector2 ClampScreenPointToCameraBounds(Vector2 screenPoint)
@@ -488,8 +487,8 @@ namespace Calvabex.GemRush
 			Vector2 exitDelta = radius * exitTo.ToVector();
 			Vector2 enterDelta = radius * enteredFrom.ToVector();
 			Vector2 center = roomCenter + enterDelta + exitDelta;
-			Vector2 routeStart = -enterDelta;
-			float routeAngle = Vector2.SignedAngle(routeStart, -exitDelta);
+			Vector2 arcStart = -enterDelta;
+			float routeAngle = Vector2.SignedAngle(arcStart, -exitDelta);
 			// This is the arc length in tiles. A quarter turn with radius 0.5 gives 2π·0.5·90/360
 			// ≈ 0.785. At 4 dots per tile that rounds to 3 dots.
 			float circuit = 2 * Mathf.PI * radius * Mathf.Abs(routeAngle) / 360f;
@@ -497,7 +496,7 @@ namespace Calvabex.GemRush
 			int dots = Mathf.RoundToInt(dotsPerTile * circuit);
 			float dAngle = routeAngle / dots;
 			for(int i = 0; i < dots; i++) {
-				Vector2 pos = routeStart.Rotate((i + 0.5f) * dAngle);
+				Vector2 pos = arcStart.Rotate((i + 0.5f) * dAngle);
 				// Each dot faces along the tangent. The 90° offset flips with the turn direction.
 				float rotation = Vector2.SignedAngle(new Vector2(0,1), pos) - 90f * Mathf.Sign(routeAngle);
 				pos = center + pos;
@@ -696,7 +695,6 @@ namespace Calvabex.GemRush
 
 		public void FinishConstruction() {
 			if(constructingRotation != null) {
-				RoomView cr = ConstructingRoom;
 				// The preview stays up until the game reports the room as dug. AddRoom then clears
 				// it.
 				GameView.TryOrder(new Order(OrderType.ChooseRotation, new int[]{ constructingRotation.rotationDir }));

@@ -201,8 +201,7 @@ namespace Calvabex.GemRush
 					}
 				}
 				var order = new Order(OrderType.ConsiderNames, list);
-				OrderLegality orderLegality = GameView.one.TryOrder(order);
-				if (orderLegality == OrderLegality.Legal)
+				if (GameView.one.TryOrder(order) == OrderLegality.Legal)
 				{
 					GameView.one.revealedCardsPanel.ReevaluateMarks();
 				}
@@ -227,8 +226,7 @@ namespace Calvabex.GemRush
 					}
 				}
 				var order = new Order(OrderType.NameGems, list);
-				OrderLegality orderLegality = GameView.one.TryOrder(order);
-				if (orderLegality == OrderLegality.Legal)
+				if (GameView.one.TryOrder(order) == OrderLegality.Legal)
 				{
 					this.UpdateFromGameView();
 				}

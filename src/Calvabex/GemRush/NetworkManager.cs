@@ -192,7 +192,7 @@ namespace Calvabex.GemRush {
 				string personaName = SteamWatcher.one.PersonaName();
 				LoginRequest steamLoginRequest = LoginRequest.Steam(ticket, personaName);
 				steamLoginRequest.apiVer = apiVer;
-				Action<LoginResult> onSuccess = (LoginResult token) => { OnLogin(token, steamLoginRequest, false, callback); };
+				Action<LoginResult> onSuccess = (LoginResult result) => { OnLogin(result, steamLoginRequest, false, callback); };
 				Action<Response<LoginResult>> onFail = (Response<LoginResult> response) => { OnLoginFailed(response, failureCallback); };
 				PostJson<LoginResult>(loginBaseURL, steamLoginRequest, onSuccess, onFail);
 			}
@@ -206,7 +206,7 @@ namespace Calvabex.GemRush {
 			req.apiVer = apiVer;
 			lastLoginAttemptStartedTime = Time.realtimeSinceStartup;
 			wantSteamLogin = false;
-			Action<LoginResult> onSuccess = (LoginResult token) => { OnLogin(token, req, remember, callback); };
+			Action<LoginResult> onSuccess = (LoginResult result) => { OnLogin(result, req, remember, callback); };
 			Action<Response<LoginResult>> onFail = (Response<LoginResult> response) => { OnLoginFailed(response, failureCallback); };
 			PostJson<LoginResult>(loginBaseURL, req, onSuccess, onFail);
 		}
@@ -847,7 +847,7 @@ namespace Calvabex.GemRush {
 							}
 							break;
 						case RespCode.UpdateRequired:
-							foreach (var hide in updateRequiredWarnings) hide.Show();
+							foreach (var warning in updateRequiredWarnings) warning.Show();
 							break;
 					}
 					Debug.LogError(string.Format("Server responded with {0}: {1} (from {2})", response.code, response.message, fromURL));

@@ -40,19 +40,19 @@ namespace Calvabex.GemRush
 
 		public ReceiverConfig GenerateConfig()
 		{
-			ReceiverConfig final = new ReceiverConfig();
+			ReceiverConfig config = new ReceiverConfig();
 			
-			final.id = receiver.id;
-			final.nickname = deviceName.text;
+			config.id = receiver.id;
+			config.nickname = deviceName.text;
 			// Starts from the stored flags so that only the turn-notification bit is changed and
 			// other bits pass through untouched.
-			final.flags = receiver.flags;
+			config.flags = receiver.flags;
 			if( notify.isOn )
-				final.flags &= ~Receiver.Flags.BlockTurnNotifications;
+				config.flags &= ~Receiver.Flags.BlockTurnNotifications;
 			else
-				final.flags |= Receiver.Flags.BlockTurnNotifications;
+				config.flags |= Receiver.Flags.BlockTurnNotifications;
 
-			return final;
+			return config;
 		}
 	}
 }

@@ -17,12 +17,12 @@ namespace Calvabex.GemRush
 
 		public void Ask( Receiver.Style style, string address )
 		{
-			// This local hides the field; the request is stored only through the overload below.
-			ReceiverCreationRequest req = new ReceiverCreationRequest();
-			req.style = style;
-			req.address = address;
+			// The request is stored only through the overload below.
+			ReceiverCreationRequest request = new ReceiverCreationRequest();
+			request.style = style;
+			request.address = address;
 
-			Ask( req );
+			Ask( request );
 		}
 
 		public void Ask( ReceiverCreationRequest request )

@@ -57,8 +57,8 @@ namespace Calvabex.GemRush {
 				if (button != null) {
 					// Copied per iteration so each listener pans to its own player, not the final
 					// loop value.
-					int enclosedInt = i;
-					button.onClick.AddListener(() => { GameView.one.PanMapToPlayer(enclosedInt); });
+					int playerNum = i;
+					button.onClick.AddListener(() => { GameView.one.PanMapToPlayer(playerNum); });
 				}
 				dwarfTweenID.Add(0);
 			}
@@ -117,7 +117,7 @@ namespace Calvabex.GemRush {
 				return;
 			}
 			// Crisis shows turns left out of 25, e.g. turn 20 shows 5.
-			crisisText.text = (25 - gs.turnNum).ToString();
+			crisisText.text = (GameState.crisisTurns - gs.turnNum).ToString();
 			bool changedCurrentPlayer = false;
 			if (currentPlayer != null) {
 				changedCurrentPlayer = (currentPlayer.playerNum != gs.currentPlayerNum);
@@ -204,8 +204,8 @@ namespace Calvabex.GemRush {
 		//  Due to the way things are structured, the spread objects used for
 		//  card displays are managed within dwarf status objects.
 		public void SyncCards(GameState gs) {
-			foreach (var watchface in AllDwarfDisplays()) {
-				watchface.SyncHand(gs);
+			foreach (var dwarfStatus in AllDwarfDisplays()) {
+				dwarfStatus.SyncHand(gs);
 			}
 		}
 		
@@ -259,7 +259,7 @@ namespace Calvabex.GemRush {
 				}
 			case GameMode.Crisis:
 				{
-				return (24 % gs.players.Count) == playerNum;
+				return ((GameState.crisisTurns - 1) % gs.players.Count) == playerNum;
 				}
 			}
 			Debug.LogError("Unrecognized game mode: " + gs.mode, gameObject);

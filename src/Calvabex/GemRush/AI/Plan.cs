@@ -137,8 +137,7 @@ namespace Calvabex.GemRush.AI
 					// cards can join any other.
 					if (start.CanPreceed(end))
 					{
-						Plan combinedPlan = start.Concat(end);
-						yield return combinedPlan;
+						yield return start.Concat(end);
 					}
 				}
 			}

@@ -24,12 +24,12 @@ namespace Calvabex.GemRush.AI
       {
         // An empty plan averages to zero instead of dividing by zero.
         if (sampleDraws.Count == 0) return 0;
-        float averageDrawCount = 0;
+        float totalDrawCount = 0;
         foreach (var draw in sampleDraws)
         {
-          averageDrawCount += draw.Count;
+          totalDrawCount += draw.Count;
         }
-        return averageDrawCount / sampleDraws.Count;
+        return totalDrawCount / sampleDraws.Count;
       }
     }
 

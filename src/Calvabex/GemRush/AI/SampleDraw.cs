@@ -51,7 +51,7 @@ namespace Calvabex.GemRush.AI
       // all.
       if (pickableCards.Count <= pickLimit)
       {
-        return ((IEnumerable<Card>)pickableCards).Yield();
+        return pickableCards.Yield();
       }
       else
       {
