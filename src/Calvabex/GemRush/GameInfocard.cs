@@ -46,8 +46,8 @@ namespace Calvabex.GemRush {
       desc.text = game.description;
       if (speed != null) {
         // The turn time is snapped to the nearest preset speed for display.
-        GameSpeed speed = GameSpeeds.Closest(game.turnTime);
-        this.speed.text = GameSpeeds.Summary(speed) + "/turn";
+        GameSpeed gameSpeed = GameSpeeds.Closest(game.turnTime);
+        speed.text = GameSpeeds.Summary(gameSpeed) + "/turn";
       }
       switch (game.Mode()) {
         case GameMode.Rush:

@@ -409,8 +409,8 @@ namespace Calvabex.GemRush {
                     };
                     // Burn marks are redrawn on every hand. The sound plays once if any hand
                     // reports a change.
-                    foreach (DwarfStatus non in playerList.dwarfDisplays) {
-                        sound = non.hand.DisplayAllMarks(everConsidered) || sound;
+                    foreach (DwarfStatus dwarfDisplay in playerList.dwarfDisplays) {
+                        sound = dwarfDisplay.hand.DisplayAllMarks(everConsidered) || sound;
                     }
                     sound = playerList.viewpointPlayer.hand.DisplayAllMarks(everConsidered) || sound;
                     sound = playerList.currentPlayer.hand.DisplayAllMarks(everConsidered) || sound;
@@ -480,7 +480,7 @@ namespace Calvabex.GemRush {
         // Load a NetGame into being the current GameState and display it. Any orders which were already in the GameView are matched first
         // in case they coincide. forceNew true/false indicates whether the GameView should be refreshed even if the orders sent coincide
         // with existing plans
-        public void LoadNetGame(Calvabex.GemRushServer.Transmission.NetGame newNetGame, bool forceNew = false, bool suggestReplay = false) {
+        public void LoadNetGame(NetGame newNetGame, bool forceNew = false, bool suggestReplay = false) {
             if (newNetGame == null) {
                 return;
             }
@@ -1288,9 +1288,9 @@ namespace Calvabex.GemRush {
         }
 
         public void PanMapToViewpointPlayer(bool instant = false) {
-            int presumptuousPlayerNum = ViewpointPlayerNum;
-            if (presumptuousPlayerNum >= 0) {
-                PanMapToPlayer(presumptuousPlayerNum, instant);
+            int viewpointNum = ViewpointPlayerNum;
+            if (viewpointNum >= 0) {
+                PanMapToPlayer(viewpointNum, instant);
             }
         }
 
@@ -1554,22 +1554,19 @@ namespace Calvabex.GemRush {
                 if (!foundIt) {
                     newSelect.Add(clicked);
                 }
-                Order update = new Order(OrderType.ConsiderCards, newSelect);
-                TryOrder(update);
+                TryOrder(new Order(OrderType.ConsiderCards, newSelect));
             }
         }
 
         public void BurnConsideredCards() {
             if (ClientHasControl) {
-                Order decision = new Order(OrderType.ChooseCard, gameState.consideredCardIDs);
-                TryOrder(decision);
+                TryOrder(new Order(OrderType.ChooseCard, gameState.consideredCardIDs));
             }
         }
 
         public void MoveElevator(Loc destination) {
             if (ClientHasControl) {
-                Order decision = Order.ToLoc(destination);
-                TryOrder(decision);
+                TryOrder(Order.ToLoc(destination));
             }
         }
 
@@ -1799,17 +1796,17 @@ namespace Calvabex.GemRush {
                 SetReplayPaused(false);
                 return;
             }
-            int vpTurn = ViewpointPlayerNum;
+            int viewpointNum = ViewpointPlayerNum;
             // With no viewpoint seat, the player of the latest turn is used instead.
-            if (vpTurn < 0) {
-                vpTurn = replayTurnPlayerNum[replayTurnPlayerNum.Count - 1];
+            if (viewpointNum < 0) {
+                viewpointNum = replayTurnPlayerNum[replayTurnPlayerNum.Count - 1];
             }
             int i;
             // The search starts at the second-to-last turn, which skips the one in progress, and
             // looks for the viewpoint player's latest turn. The replay begins at the turn after
             // it. If none is found, i ends at -1 and the replay starts from turn 0.
             for (i = replayTurnStarts.Count - 2; i >= 0; i--) {
-                if (replayTurnPlayerNum[i] == vpTurn) {
+                if (replayTurnPlayerNum[i] == viewpointNum) {
                     // This is the viewpoint player's last completed turn
                     break;
                 }

@@ -148,9 +148,9 @@ namespace Calvabex.GemRush {
 					}
 				}
 				if (!improvUsableWithSelectedGem && improvUsableWithAnyGem && leftEcho > 0) {
-					// 8 is the marker that Echoglass is spent instead of a selected gem. Callers
-					// of ImprovGemFor get -1 when Improvisation is not used.
-					improvGem = 8;
+					// Echoglass's own code is the marker that Echoglass is spent instead of a
+					// selected gem. Callers of ImprovGemFor get -1 when Improvisation is not used.
+					improvGem = (int)Gem.Echoglass;
 					improvUsableWithSelectedGem = true;
 				}
 				if (improvUsableWithSelectedGem) {

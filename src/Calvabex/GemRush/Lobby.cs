@@ -71,13 +71,13 @@ namespace Calvabex.GemRush
             for (int i = 0; i < slots.Length; i++)
             {
                 // each slot needs its own variable for the listener to see, so we don't just use i
-                int num = i;
-                slots[i].button.onClick.AddListener(() => SlotClicked(num));
-                slots[i].skillButton.onClick.AddListener(() => SlotSkillClicked(num));
+                int slotNum = i;
+                slots[i].button.onClick.AddListener(() => SlotClicked(slotNum));
+                slots[i].skillButton.onClick.AddListener(() => SlotSkillClicked(slotNum));
                 var complexClicks = slots[i].skillButton.GetComponents<ComplexClick>();
                 foreach (var c in complexClicks)
                 {
-                    c.onClick.AddListener(slots[num].ShowSkillDetails);
+                    c.onClick.AddListener(slots[slotNum].ShowSkillDetails);
                 }
             }
 
@@ -97,14 +97,14 @@ namespace Calvabex.GemRush
                 soloConfirmation.Hide(0f);
         }
 
-        private void SlotClicked(int num)
+        private void SlotClicked(int slotNum)
         {
             if (onlineMode)
             {
-                switch (slots[num].Status)
+                switch (slots[slotNum].Status)
                 {
                     case Slot.SlotStatus.Local:
-                        colorSelect.OpenForSlot(num, false);
+                        colorSelect.OpenForSlot(slotNum, false);
                         UpdateColorOptions();
                         break;
                     case Slot.SlotStatus.Remote:
@@ -113,7 +113,7 @@ namespace Calvabex.GemRush
                         // lobby owner can block
                         if (lobbyOwner)
                         {
-                            slots[num].Status = Slot.SlotStatus.Blocked;
+                            slots[slotNum].Status = Slot.SlotStatus.Blocked;
                             dataChanged = true;
                         }
                         break;
@@ -121,7 +121,7 @@ namespace Calvabex.GemRush
                         // lobby owner can unblock
                         if (lobbyOwner)
                         {
-                            slots[num].Status = Slot.SlotStatus.Empty;
+                            slots[slotNum].Status = Slot.SlotStatus.Empty;
                             dataChanged = true;
                         }
                         break;
@@ -132,39 +132,39 @@ namespace Calvabex.GemRush
                         // lobby owner can empty bot slot
                         if (lobbyOwner)
                         {
-                            colorSelect.OpenForSlot(num, true);
+                            colorSelect.OpenForSlot(slotNum, true);
                             UpdateColorOptions();
                         }
                         break;
                     default:
-                        Debug.LogWarning("Unrecognized slot status: " + slots[num].Status, gameObject);
+                        Debug.LogWarning("Unrecognized slot status: " + slots[slotNum].Status, gameObject);
                         break;
                 }
             }
             else
             {
                 // offline: clear this slot, pick up anybody else when they pick a color
-                colorSelect.OpenForSlot(num, true);
+                colorSelect.OpenForSlot(slotNum, true);
                 UpdateColorOptions();
             }
         }
 
-        private void SlotSkillClicked(int num)
+        private void SlotSkillClicked(int slotNum)
         {
-            if (!slots[num].AllowSkillSelect)
+            if (!slots[slotNum].AllowSkillSelect)
             {
                 return;
             }
 
-            if (slots[num].Status == Slot.SlotStatus.Local)
+            if (slots[slotNum].Status == Slot.SlotStatus.Local)
             {
-                skillSelect.OpenForSlot(num);
+                skillSelect.OpenForSlot(slotNum);
             }
-            else if (slots[num].Status.IsBot())
+            else if (slots[slotNum].Status.IsBot())
             {
                 if (!onlineMode || lobbyOwner)
                 {
-                    skillSelect.OpenForSlot(num);
+                    skillSelect.OpenForSlot(slotNum);
                 }
             }
         }
@@ -249,9 +249,9 @@ namespace Calvabex.GemRush
             title.gameObject.SetActive(online);
             publicToggle.gameObject.SetActive(online);
 
-            foreach (var slot in onlineOnlyObjects)
+            foreach (var onlineOnlyObject in onlineOnlyObjects)
             {
-                slot.SetActive(online);
+                onlineOnlyObject.SetActive(online);
             }
 
             if (onlineControls != null)
@@ -394,9 +394,9 @@ namespace Calvabex.GemRush
                 {
                     crisisToggle.isOn = true;
                 }
-                // Bits 4-7 of the game flags carry the skill mode; masking with 0xf0 drops the
-                // mode bit below and the target score above before the dropdown mapping.
-                GameSetupFlags skillFlags = (GameSetupFlags)((int)game.flags & 0xf0);
+                // Bits 4-7 of the game flags carry the skill mode; masking with SkillModeMask drops
+                // the mode bit below and the target score above before the dropdown mapping.
+                GameSetupFlags skillFlags = (GameSetupFlags)(game.flags & GameFlags.SkillModeMask);
                 int skillIndex = FlagsToSkillDropdown(skillFlags);
                 skillModeDropdown.value = skillIndex;
                 skillModeDisplay.text = skillModeDropdown.options[skillIndex].text;
@@ -404,7 +404,7 @@ namespace Calvabex.GemRush
                 // Bits 8-15 hold the target score, so it is 0 to 255. For example, flags of 0x3210
                 // give a score of 0x32 = 50. Zero means no target, which shows as "Default" and
                 // leaves the editable field blank.
-                int targetScore = ((int)game.flags & 0xff00) >> 8;
+                int targetScore = (int)(game.flags & GameFlags.TargetScoreMask) >> (int)GameFlags.TargetScoreOffset;
                 if (targetScore >= 1)
                 {
                     string targetScoreString = targetScore.ToString();
@@ -558,21 +558,21 @@ namespace Calvabex.GemRush
                 button.interactable = true;
             }
 
-            for (int num = 0; num < slots.Length; num++)
+            for (int slotNum = 0; slotNum < slots.Length; slotNum++)
             {
                 // The slot being edited does not lock its own current color, so that color can be
                 // picked again.
-                if (num == colorSelect.activeSlot)
+                if (slotNum == colorSelect.activeSlot)
                 {
                     continue;
                 }
-                if (slots[num].Occupied())
+                if (slots[slotNum].Occupied())
                 {
-                    int slotIndex = (int)slots[num].ColorGem;
+                    int colorIndex = (int)slots[slotNum].ColorGem;
                     // Warpstone and any other out-of-range gem value have no button to disable.
-                    if (slotIndex >= 0 && slotIndex < colorSelect.colorButtons.Length)
+                    if (colorIndex >= 0 && colorIndex < colorSelect.colorButtons.Length)
                     {
-                        colorSelect.colorButtons[slotIndex].interactable = false;
+                        colorSelect.colorButtons[colorIndex].interactable = false;
                     }
                 }
             }
@@ -1007,7 +1007,7 @@ namespace Calvabex.GemRush
                 // The score is packed into bits 8-15 to match the unpacking in LoadNetGame. For
                 // example, 50 becomes 0x3200. Values outside 1..255 return no bits, so the game
                 // falls back to its default target.
-                return (GameFlags)(targetScore << 8);
+                return (GameFlags)(targetScore << (int)GameFlags.TargetScoreOffset);
             }
             else
             {

@@ -118,15 +118,15 @@ namespace Calvabex.GemRush
 
 		private void RemoveUnneededCards (IEnumerable<Card> expectedCards)
 		{
-			var list = new List<CardView>();
+			var unneededViews = new List<CardView>();
 			foreach (CardView cardView in this.revealedCards)
 			{
 				if (!expectedCards.Contains(cardView.card))
 				{
-					list.Add(cardView);
+					unneededViews.Add(cardView);
 				}
 			}
-			foreach (CardView unneeded in list)
+			foreach (CardView unneeded in unneededViews)
 			{
 				this.revealedCards.RemoveCard(unneeded);
 			}
@@ -142,7 +142,7 @@ namespace Calvabex.GemRush
 				}
 				else
 				{
-					global::System.Predicate<Card> criteria = null;
+					System.Predicate<Card> criteria = null;
 					Subsequence sub = gv.gameState.subseq;
 					if (sub != null && sub.criteria != null)
 					{
@@ -160,20 +160,20 @@ namespace Calvabex.GemRush
 			this.UpdateCards(new Card[0], null);
 		}
 
-		private void UpdateCards (IEnumerable<Card> currentCards, global::System.Predicate<Card> criteria = null)
+		private void UpdateCards (IEnumerable<Card> currentCards, System.Predicate<Card> criteria = null)
 		{
 			this.revealedCards.SyncCardList(currentCards);
-			var list = new List<CardView>();
+			var staleSelections = new List<CardView>();
 			// Drops selections whose card is no longer revealed. They go into a separate list so
 			// the selection list is not changed while it is being iterated.
 			foreach (CardView cardView in this.selectedCards)
 			{
 				if (!currentCards.Contains(cardView.card))
 				{
-					list.Add(cardView);
+					staleSelections.Add(cardView);
 				}
 			}
-			foreach (CardView stale in list)
+			foreach (CardView stale in staleSelections)
 			{
 				this.selectedCards.Remove(stale);
 			}
@@ -231,17 +231,17 @@ namespace Calvabex.GemRush
 
 		private void MarkCardSelected (CardView cardView, bool selected)
 		{
-			GameObject gameObject = cardView.gameObject;
-			RectTransform component = cardView.GetComponent<RectTransform>();
-			LeanTween.cancel(gameObject);
+			GameObject cardObject = cardView.gameObject;
+			RectTransform cardRect = cardView.GetComponent<RectTransform>();
+			LeanTween.cancel(cardObject);
 			if (selected)
 			{
 				// A selected card moves down by half its height.
-				LeanTween.moveLocalY(gameObject, component.rect.height * -0.5f, this.cardSelectionTime);
+				LeanTween.moveLocalY(cardObject, cardRect.rect.height * -0.5f, this.cardSelectionTime);
 			}
 			else
 			{
-				LeanTween.moveLocalY(gameObject, component.rect.height * 0f, this.cardSelectionTime);
+				LeanTween.moveLocalY(cardObject, cardRect.rect.height * 0f, this.cardSelectionTime);
 			}
 		}
 

@@ -37,8 +37,7 @@ namespace Calvabex.GemRush {
 		public override Door GetDoor(Direction leadingDirection) => doors[(int)leadingDirection];
 
 		public override Direction TunnelExit(Direction entryDirection) {
-			Tunnel t = _tile.tunnel;
-			switch (t) {
+			switch (_tile.tunnel) {
 				case Tunnel.None:
 					// Only tunnel tiles may be asked for an exit.
 					throw new Exception("Not a tunnel");

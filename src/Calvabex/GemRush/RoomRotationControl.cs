@@ -41,8 +41,8 @@ public class RoomRotationControl : MonoBehaviour {
 	}
 	private void Update() {
 		if (!Mathf.Approximately(desiredRotationDelta, 0)) {
-			Vector3 rotDelta = rotatingObject.localEulerAngles;
-			float rotZ = rotDelta.z;
+			Vector3 euler = rotatingObject.localEulerAngles;
+			float rotZ = euler.z;
 			// Capped by the remaining amount so the rotation stops exactly on target, e.g. 90 per
 			// second at 0.02 seconds gives 1.8 degrees.
 			float angAmt = Mathf.Min(rotateSpeed*Time.deltaTime, Mathf.Abs(desiredRotationDelta));
@@ -51,8 +51,8 @@ public class RoomRotationControl : MonoBehaviour {
 			rotZ += angAmt;
 			desiredRotationDelta -= angAmt;
 			
-			rotDelta.z = rotZ;
-			rotatingObject.localEulerAngles = rotDelta;
+			euler.z = rotZ;
+			rotatingObject.localEulerAngles = euler;
 		}
 		
 		// Controls are shown for the controlling client and also during bot play.

@@ -46,17 +46,17 @@ namespace Calvabex.GemRush
 				// the sheet silently leaves the tile with no ability.
 				tile.ability = RoomAbilityFromName( tile.name );
 
-				int numDoors = 0;
-				// The count column sits one to the right of each door's gem column; a blank or
-				// non-numeric count means that side gets no door at all.
-				if ( int.TryParse( cells[ northDoorCol + 1 ], out numDoors ) )
-					tile.doors.Add( new Door( new GemGroup( Gems.FromAbbrevs( cells[ northDoorCol ] ) ), numDoors, Direction.North ) );
-				if ( int.TryParse( cells[ eastDoorCol + 1 ], out numDoors ) )
-					tile.doors.Add( new Door( new GemGroup( Gems.FromAbbrevs( cells[ eastDoorCol ] ) ), numDoors, Direction.East ) );
-				if ( int.TryParse( cells[ southDoorCol + 1 ], out numDoors ) )
-					tile.doors.Add( new Door( new GemGroup( Gems.FromAbbrevs( cells[ southDoorCol ] ) ), numDoors, Direction.South ) );
-				if ( int.TryParse( cells[ westDoorCol + 1 ], out numDoors ) )
-					tile.doors.Add( new Door( new GemGroup( Gems.FromAbbrevs( cells[ westDoorCol ] ) ), numDoors, Direction.West ) );
+				int doorPoints = 0;
+				// The points column sits one to the right of each door's gem column; a blank or
+				// non-numeric points value means that side gets no door at all.
+				if ( int.TryParse( cells[ northDoorCol + 1 ], out doorPoints ) )
+					tile.doors.Add( new Door( new GemGroup( Gems.FromAbbrevs( cells[ northDoorCol ] ) ), doorPoints, Direction.North ) );
+				if ( int.TryParse( cells[ eastDoorCol + 1 ], out doorPoints ) )
+					tile.doors.Add( new Door( new GemGroup( Gems.FromAbbrevs( cells[ eastDoorCol ] ) ), doorPoints, Direction.East ) );
+				if ( int.TryParse( cells[ southDoorCol + 1 ], out doorPoints ) )
+					tile.doors.Add( new Door( new GemGroup( Gems.FromAbbrevs( cells[ southDoorCol ] ) ), doorPoints, Direction.South ) );
+				if ( int.TryParse( cells[ westDoorCol + 1 ], out doorPoints ) )
+					tile.doors.Add( new Door( new GemGroup( Gems.FromAbbrevs( cells[ westDoorCol ] ) ), doorPoints, Direction.West ) );
 
 				// Any other value in the first column, including an empty cell, leaves the tunnel
 				// and action cost as the tile's defaults.
@@ -362,9 +362,7 @@ namespace Calvabex.GemRush
 				}
 				case "Ruins":
 				{
-					// The explicit Predicate wrapper turns the method group into the delegate type
-					// ToFilter expects.
-					subseq = new Subsequence( SubseqType.Choose, 4, criteria: CardFilterExt.ToFilter( new System.Predicate<Card>( HasNoSpecial ) ) );
+					subseq = new Subsequence( SubseqType.Choose, 4, criteria: CardFilterExt.ToFilter( HasNoSpecial ) );
 					break;
 				}
 				case "Scrying Pool":

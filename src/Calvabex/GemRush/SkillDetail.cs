@@ -21,11 +21,11 @@ namespace Calvabex.GemRush {
             flavor.text = Skills.Flavor(skill);
         }
         public void Cycle() {
-            var num = (int)DisplayedSkill + 1;
+            var next = (int)DisplayedSkill + 1;
             // Stepping past 20 wraps back to 1, so cycling only visits skill values 1 to 20 and
             // never reaches 0.
-            if (num > 20) num = 1;
-            Set((Skill)num);
+            if (next > 20) next = 1;
+            Set((Skill)next);
         }
 
     }

@@ -91,20 +91,20 @@ public class Subsequence{
         if (gs.subseqPhase == SubseqPhase.Draw && drawType == SubseqType.FromDiscard) {
             // make the draw
 
-            int drawnAmount = DesiredDrawAmount(gs);
+            int numToDraw = DesiredDrawAmount(gs);
 
             var drawn = new List<int>();
             // Cards are taken from the top of the discard pile, that is the end of the list,
             // skipping any that were just discarded to pay for this ability. Fewer cards are drawn
             // if not enough remain.
-            for (int i = gs.gemDiscard.Count - 1; i >= 0 && drawn.Count < drawnAmount; i--) {
+            for (int i = gs.gemDiscard.Count - 1; i >= 0 && drawn.Count < numToDraw; i--) {
                 if (gs.prevDiscardIDs != null && gs.prevDiscardIDs.Contains(gs.gemDiscard[i].id)) {
                     continue; // Cannot draw any used this turn
                 }
                 drawn.Add(gs.gemDiscard[i].id);
                 gs.CurrentPlayer.hand.Add(gs.gemDiscard[i]);
                 gs.gemDiscard.RemoveAt(i);
-                if (drawn.Count >= drawnAmount) {
+                if (drawn.Count >= numToDraw) {
                     break;
                 }
             }
@@ -321,8 +321,7 @@ public class Subsequence{
             case SubseqType.NameRule:
             case SubseqType.ChooseName:
             case SubseqType.Burn:
-            var randomCardIDs1 = RandomCards(gs, numToDraw).Cast<Card>().Select(c => c.id).ToArray();
-            return new Order(OrderType.DrawCard, randomCardIDs1);
+            return new Order(OrderType.DrawCard, RandomCards(gs, numToDraw).Select(c => c.id).ToArray());
 
             case SubseqType.Dig:
             case SubseqType.DigChoose:
@@ -364,7 +363,7 @@ public class Subsequence{
             gs.ReshuffleRoomTilesIfNecessary();
             int[] tileIDs;
             if (numToDraw >= gs.tileStack.Count) {
-                tileIDs = gs.tileStack.Cast<RoomTile>().Select(t => t.id).ToArray();
+                tileIDs = gs.tileStack.Select(t => t.id).ToArray();
             } else {
                 tileIDs = new int[numToDraw];
                 for (int j = 0; j < numToDraw; j++) {
@@ -793,12 +792,12 @@ public class Subsequence{
         if (gs.tilesFound.Count != 1) { return OrderLegality.TileUnspecified; }
 
         var newRoom = new Room(gs.tilesFound[0], rotation);
-        Loc loopStart = gs.CurrentPlayer.Loc;
+        Loc elevatorLoc = gs.CurrentPlayer.Loc;
         bool hasExtraDoor = false;
         foreach (Direction direction in EnumUtil.GetValues<Direction>()) {
             // The rotated elevator needs at least one door that lines up with an entrance into its
             // current square.
-            if (newRoom.GetDoor(direction) != null && gs.map.HasEntranceFrom(loopStart, direction)) {
+            if (newRoom.GetDoor(direction) != null && gs.map.HasEntranceFrom(elevatorLoc, direction)) {
                 hasExtraDoor = true;
                 break;
             }
@@ -806,10 +805,10 @@ public class Subsequence{
         if (!hasExtraDoor) { return OrderLegality.NeedReverseDoor; }
 
         if (!onlyCheckLegality) {
-            gs.map[loopStart] = newRoom;
+            gs.map[elevatorLoc] = newRoom;
             gs.tilesFound.Clear();
-            gs.tentativeMove = loopStart;
-            gs.map.CalculateDistancesFrom(loopStart);
+            gs.tentativeMove = elevatorLoc;
+            gs.map.CalculateDistancesFrom(elevatorLoc);
             gs.subseqPhase = SubseqPhase.PointsAndChain;
         }
         return OrderLegality.Legal;
@@ -863,8 +862,8 @@ public class Subsequence{
                 gs.CurrentPlayer.Loc = destination;
                 gs.subseqPhase = SubseqPhase.PointsAndChain;
                 if (gs.trackAchievements) {
-                    var room2 = gs.map[destination];
-                    if (room2 != null) { gs.roomsEnteredThisTurn.Add(room2); }
+                    var enteredRoom = gs.map[destination];
+                    if (enteredRoom != null) { gs.roomsEnteredThisTurn.Add(enteredRoom); }
                 }
             }
         }
@@ -928,8 +927,8 @@ public class Subsequence{
             gs.subseqPhase = SubseqPhase.PointsAndChain;
 
             if (gs.trackAchievements) {
-                var room2 = gs.map[location];
-                if (room2 != null) { gs.roomsEnteredThisTurn.Add(room2); }
+                var enteredRoom = gs.map[location];
+                if (enteredRoom != null) { gs.roomsEnteredThisTurn.Add(enteredRoom); }
             }
         }
         return OrderLegality.Legal;
@@ -1030,8 +1029,8 @@ public class Subsequence{
 	/// </summary>
 	private bool CardIDsContainGem(int[] cardIDs, Gem gem) {
         foreach (int id in cardIDs) {
-            foreach (Gem gem2 in Cards.deck[id].gems) {
-                if (gem2 == gem) {
+            foreach (Gem cardGem in Cards.deck[id].gems) {
+                if (cardGem == gem) {
                     return true;
                 }
             }
@@ -1046,8 +1045,8 @@ public class Subsequence{
     private int GemCountInCardIDs(int[] cardIDs, Gem gem) {
         int count = 0;
         foreach (int id in cardIDs) {
-            foreach (Gem gem2 in Cards.deck[id].gems) {
-                if (gem2 == gem) {
+            foreach (Gem cardGem in Cards.deck[id].gems) {
+                if (cardGem == gem) {
                     count += 1;
                 }
             }

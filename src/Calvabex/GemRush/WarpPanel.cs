@@ -3,7 +3,6 @@ using TMPro;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using Calvabex.GemRushServer.Transmission;
-using Mathd = System.Math;
 
 namespace Calvabex.GemRush {
 ///

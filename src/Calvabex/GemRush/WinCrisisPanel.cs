@@ -66,7 +66,7 @@ public class WinCrisisPanel : GamePanel {
     } else {
       // The first frame the panel opens always starts the animation, even if the results are
       // unchanged.
-      bool done = ! Open;
+      bool startAnimation = ! Open;
       Open = true;
 
       List<Player> currentPlayers = PlayersToShow(gs);
@@ -82,7 +82,7 @@ public class WinCrisisPanel : GamePanel {
       if ((lastPlayers == null)
       ||  ( ! lastPlayers.SequenceEqual(currentPlayers))
       ||   (teamScore != lastScore)) {
-        done = true;
+        startAnimation = true;
         lastScore = teamScore;
         lastPlayers = currentPlayers;
         // We need to assign and animate the display for each players' results
@@ -146,7 +146,7 @@ public class WinCrisisPanel : GamePanel {
         }
       }
 
-      if (done) {
+      if (startAnimation) {
         StartCoroutine(DoAnimation());
       }
     }
@@ -220,8 +220,7 @@ public class WinCrisisPanel : GamePanel {
 
   List<Player> PlayersToShow(GameState gs) {
     // Unlike the Rush panel, Crisis keeps the game's own player order without sorting.
-    var sorted = gs.players;
-    return sorted;
+    return gs.players;
   }
 
   void SetRows(int playerCount) {

@@ -27,14 +27,14 @@ public class WinRushPanel : GamePanel {
     if ((gs == null) || ( gs.mode != GameMode.Rush) || (! gs.gameIsOver)) {
       Open = false;
     } else {
-      bool done = ! Open;
+      bool startAnimation = ! Open;
       Open = true;
 
       List<Player> currentPlayers = PlayersToShow(gs);
 
       if ((lastPlayers == null)
       ||  ( ! lastPlayers.SequenceEqual(currentPlayers)) ) {
-        done = true;
+        startAnimation = true;
         lastPlayers = currentPlayers;
         // We need to assign and animate the display for each players' results
         var playerCount = currentPlayers.Count;
@@ -95,7 +95,7 @@ public class WinRushPanel : GamePanel {
         }
       }
 
-      if (done) {
+      if (startAnimation) {
         StartCoroutine(DoAnimation());
       }
     }
@@ -113,7 +113,7 @@ public class WinRushPanel : GamePanel {
 
   List<Player> PlayersToShow(GameState gs) {
     // A stable sort, so players with equal scores keep their game order.
-    var sorted = gs.players.Cast<Player>().OrderByDescending(p => p.score);
+    var sorted = gs.players.OrderByDescending(p => p.score);
 
     return sorted.ToList();
   }
