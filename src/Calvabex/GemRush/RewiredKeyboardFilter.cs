@@ -6,8 +6,6 @@ using TMPro;
 
 namespace Calvabex.GemRush
 {
-    using InputField = TMPro.TMP_InputField;
-    
     /// <summary>
     /// Switches every Rewired player's keyboard maps off while a legacy or TMP input field has
     /// focus, so typed letters don't also trigger game actions.
@@ -61,7 +59,7 @@ namespace Calvabex.GemRush
             if (go != null) // get the selected gameObject from the EventSystem
             {
 
-                var input = go.GetComponent<UnityEngine.UI.InputField>(); // get an InputField component from it
+                var input = go.GetComponent<InputField>(); // get an InputField component from it
                 if (input != null)
                 {
                     if (input.isFocused)
@@ -74,7 +72,7 @@ namespace Calvabex.GemRush
                 {
                     // The legacy field is checked first, and the TMP field only when no legacy
                     // field is present on the object.
-                    var tInput = go.GetComponent<InputField>(); // get an InputField component from it
+                    var tInput = go.GetComponent<TMP_InputField>(); // get a TMP_InputField component from it
                     if (tInput != null)
                     {
                         if (tInput.isFocused)
